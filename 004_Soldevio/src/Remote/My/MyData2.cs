@@ -1,0 +1,27 @@
+using System.Configuration;
+
+using Soldevio.Data;
+using Soldevio.Data.DbsClient;
+
+namespace Soldevio.Remote.My
+{
+	/// <summary>
+	/// Supplies the application provider from the ApplicationServices connection string.
+	/// </summary>
+	internal class MyData2 : MyDataImpl
+	{
+		internal static string AppConnectionStrings
+		{
+			get
+			{
+				// Throws if that connection string is absent from the config file.
+				return ConfigurationManager.ConnectionStrings["ApplicationServices"].ConnectionString;
+			}
+		}
+
+		protected override ApplicationProvider GetApplicationProvider()
+		{
+			return new ApplicationProvider(AppConnectionStrings);
+		}
+	}
+}
