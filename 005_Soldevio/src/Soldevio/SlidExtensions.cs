@@ -196,7 +196,7 @@ namespace Soldevio
 		/// Target goes in the high 16 bits and source in the low 16 bits, e.g. Russian to English
 		/// gives (1 &lt;&lt; 16) | 2 = 65538 = 0x10002.
 		/// </summary>
-		public static int MakeDirId(Slid src, Slid tgt)
+		public static int MakeDirId(this Slid src, Slid tgt)
 		{
 			return (int)tgt << 16 | (int)src;
 		}
@@ -206,7 +206,7 @@ namespace Soldevio
 			return tgt << 16 | src;
 		}
 
-		public static Slid GetSourceSlid(int dirId)
+		public static Slid GetSourceSlid(this int dirId)
 		{
 			// The Int16 cast keeps the low 16 bits as signed, so only ids up to 32767 come back
 			// unchanged.
@@ -258,7 +258,7 @@ namespace Soldevio
 			return ssl + "-" + tsl;
 		}
 
-		public static string DirIdToRFCPrefix(int dirId)
+		public static string DirIdToRFCPrefix(this int dirId)
 		{
 			return "[" + SlidToRFCPrefix(GetSourceSlid(dirId)) + "]"
 				+ "[" + SlidToRFCPrefix(GetTargetSlid(dirId)) + "]";
@@ -280,7 +280,7 @@ namespace Soldevio
 		/// </summary>
 		/// <param name="dirId">Сид</param>
 		/// <returns>Префикс</returns>
-		public static string DirIdToPrefix(int dirId)
+		public static string DirIdToPrefix(this int dirId)
 		{
 			var ssl = SlidToPrefix(GetSourceSlid(dirId));
 			var tsl = SlidToPrefix(GetTargetSlid(dirId));
@@ -311,7 +311,7 @@ namespace Soldevio
 		/// </summary>
 		/// <param name="prefix">Префикс</param>
 		/// <returns>Сид</returns>
-		public static int PrefixToDirId(string prefix)
+		public static int PrefixToDirId(this string prefix)
 		{
 			int pos1 = 0;
 			return MakeDirId(
