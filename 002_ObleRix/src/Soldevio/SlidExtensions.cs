@@ -192,7 +192,7 @@ namespace Soldevio
         }
 
         // легендарная функция подсчета id направления исходя из его языков
-        public static int MakeDirId(Slid src, Slid tgt)
+        public static int MakeDirId(this Slid src, Slid tgt)
         {
             // The target goes in the high 16 bits and the source in the low 16, so English to
             // Russian (1, 2) gives 0x00020001 = 131073.
@@ -349,7 +349,7 @@ namespace Soldevio
         }
 
         // конвертация между LCID (только две буквы языка) и языками
-        public static Slid LCIDToSlidAsTwoLetterISO(int lcid)
+        public static Slid LCIDToSlidAsTwoLetterISO(this int lcid)
         {
             // Only the two-letter language of the culture is used, so any regional variant falls
             // back to the base language.
@@ -357,7 +357,7 @@ namespace Soldevio
         }
 
         // конвертация между LCID (может быть полным с диалектом) и языками
-        public static Slid LCIDToSlid(int lcid)
+        public static Slid LCIDToSlid(this int lcid)
         {
             // The full culture name is tried first and the bare language after it, so "en-US" maps
             // to EnglishUS.
