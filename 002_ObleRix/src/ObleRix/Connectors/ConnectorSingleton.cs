@@ -10,7 +10,7 @@ namespace ObleRix.Connectors
 		private static readonly Lazy<ISoldevioConnector> _instance = new Lazy<ISoldevioConnector>(() =>
 		{
 			var connector = new SoldevioConnector();
-			connector.Connect(PluginResourceHelper.PluginViewName, PluginResourceHelper.PluginDescription);
+			connector.Connect(PluginResourceHelper.PluginViewName, PluginResourceHelper.PluginViewName);
 			return connector;
 		});
 

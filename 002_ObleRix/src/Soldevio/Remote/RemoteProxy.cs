@@ -23,7 +23,7 @@ namespace Soldevio.Remote
             var dir = GetProductFamilyPath(ppnFamilyName);
             // The server executable lives in the Kernel subfolder of the product's install
             // location.
-            ServerPath = (String.IsNullOrEmpty(dir)) ? dir : System.IO.Path.Combine(dir, @"Kernel\Soldevio.Remote.Server.exe");
+            ServerPath = (String.IsNullOrEmpty(dir)) ? dir : System.IO.Path.Combine(dir, "Kernel", "Soldevio.Remote.Server.exe");
         }
 
         private readonly Remote.IRemoteServer _proxy;
