@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
-using CSharpTest.Net.Collections;
 using Soldevio;
 using Soldevio.Data;
 using Soldevio.Data.Crypt;
@@ -44,7 +43,7 @@ namespace ActionMan
 					if (!dirIds.Contains(newDirId)) 
 					{
 						// Check if new language can be translated to EN via existing directions
-						var newDirIdTranslationOption = new int[] { language.MakeDirId(Slid.Eng), Slid.Eng.MakeDirId(new_lang) };
+						var newDirIdTranslationOption = new int[] { language.MakeDirId(Slid.English), Slid.English.MakeDirId(new_lang) };
 						// No hop is missing from the known direct directions, so the whole route
 						// exists.
 						if (!newDirIdTranslationOption.Except(knownDirIds).Any())
@@ -55,7 +54,7 @@ namespace ActionMan
 						else 
 						{
 							// Check if new language can be translated to RU via existing directions
-							newDirIdTranslationOption = new int[] { language.MakeDirId(Slid.Rus), Slid.Rus.MakeDirId(new_lang) };
+							newDirIdTranslationOption = new int[] { language.MakeDirId(Slid.Russian), Slid.Russian.MakeDirId(new_lang) };
 							if (!newDirIdTranslationOption.Except(knownDirIds).Any())
 							{
 								dm.SetupDirection(newDirId, DirectionOrigin.Cross);
@@ -64,8 +63,8 @@ namespace ActionMan
 							else 
 							{
 								// Check if new language can be translated via a chain of RU and EN directions
-								var newDirIdTranslationOption_rus_first = new int[] { language.MakeDirId(Slid.Rus), Slid.Rus.MakeDirId(Slid.Eng), Slid.Eng.MakeDirId(new_lang) };
-								var newDirIdTranslationOption_eng_first = new int[] { language.MakeDirId(Slid.Eng), Slid.Eng.MakeDirId(Slid.Rus), Slid.Rus.MakeDirId(new_lang) };
+								var newDirIdTranslationOption_rus_first = new int[] { language.MakeDirId(Slid.Russian), Slid.Russian.MakeDirId(Slid.English), Slid.English.MakeDirId(new_lang) };
+								var newDirIdTranslationOption_eng_first = new int[] { language.MakeDirId(Slid.English), Slid.English.MakeDirId(Slid.Russian), Slid.Russian.MakeDirId(new_lang) };
 								// The chain through Russian first is preferred. The English-first
 								// chain is used only when the Russian-first one is incomplete, and
 								// null means neither exists.

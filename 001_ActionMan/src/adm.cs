@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
-using CSharpTest.Net.Collections;
 using CSharpTest.Net.Serialization;
 
 using Soldevio;

@@ -86,6 +86,8 @@ namespace ActionMan
 
     public static void ResetInheritance(string path)
     {
+      // Unix file modes have no Windows access rules to reset or grant (here or below).
+      if (Environment.OSVersion.Platform == PlatformID.Unix) return;
       FileSecurity fSecurity = File.GetAccessControl(path);
       // Turning protection off makes the item inherit from its parent again; the second argument
       // is ignored when protection is off.
@@ -95,6 +97,7 @@ namespace ActionMan
 
     public static void SetAccessToEveryone(string path)
     {
+      if (Environment.OSVersion.Platform == PlatformID.Unix) return;
       if (Directory.Exists(path))
       {
         DirectoryInfo dInfo = new DirectoryInfo(path);

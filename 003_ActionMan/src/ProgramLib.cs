@@ -8,7 +8,6 @@ using System.Windows;
 using System.Security.Principal;
 using Microsoft.Win32;
 using System.Diagnostics;
-using NetFwTypeLib;
 using System.Security.AccessControl;
 using System.Security.Policy;
 using System.Security;
@@ -44,14 +43,16 @@ namespace ActionMan
       // The resolver is attached before anything else so later loads in this process can find
       // assemblies in resources or the Kernel folder.
       AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(AssemblyResolve);
+      // Each database is named after its Db member, e.g. Db.ED is the database "ED".
+      foreach (var dbInfo in _dbInfos) dbInfo.Value.Name = dbInfo.Key.ToString();
       // The first element is the executable path, so it is skipped.
       Arguments = CommandLine.Parse(Environment.CommandLine).Skip(1).ToArray();
       IgnoreOsFlag = Arguments.FirstOrDefault(arg => arg.TrimStart('/', '-').Equals("ignoreos", StringComparison.OrdinalIgnoreCase));
       // "q" is matched case-sensitively, unlike the other switches.
       SuppressConsoleOutput = Arguments.FirstOrDefault(arg => arg.TrimStart('/', '-').Equals("q") || arg.TrimStart('/', '-').Equals("nogui", StringComparison.OrdinalIgnoreCase)) != null;
-      // The first argument without a leading slash or dash is taken as the actions name, with
-      // surrounding quotes removed.
-      ActionsArgument = Arguments.Where(arg => arg.TrimStart('/', '-') == arg).Select(arg => arg.Trim('"')).FirstOrDefault();
+      // The first argument without a leading slash or dash, or naming a file (a rooted path on
+      // Linux starts with a slash), is taken as the actions name, with surrounding quotes removed.
+      ActionsArgument = Arguments.Where(arg => arg.TrimStart('/', '-') == arg || File.Exists(arg)).Select(arg => arg.Trim('"')).FirstOrDefault();
       // Quiet mode also implies no waiting for a key.
       SuppressConsoleInput = SuppressConsoleOutput || Arguments.FirstOrDefault(arg => arg.TrimStart('/', '-').Equals("noinput", StringComparison.OrdinalIgnoreCase)) != null;
       IgnoreErrors = Arguments.FirstOrDefault(arg => arg.TrimStart('/', '-').Equals("force", StringComparison.OrdinalIgnoreCase)) != null;
