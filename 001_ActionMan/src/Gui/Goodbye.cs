@@ -16,7 +16,7 @@ namespace ActionMan.Gui
 		#region Components
 		private Panel pnlText;
 		private Label lblText;
-		private Button bnSave;
+		private System.Windows.Forms.Button bnSave;
 		private Label lblSaveData;
 		private TableLayoutPanel tlpSave;
 		#endregion

@@ -13,13 +13,13 @@ namespace ActionMan.Gui
 
 		#region Components
 		private System.Windows.Forms.Panel pnlLicense;
-		private Button buttonFolder;
+		private System.Windows.Forms.Button buttonFolder;
 		private TextBox textBoxFolder;
 		private Label labelFolder;
 		private Label labelData;
 		private TextBox textBoxData;
 		private TableLayoutPanel tableLayoutPanel1;
-		private Button buttonData;
+		private System.Windows.Forms.Button buttonData;
 		#endregion
 		
 		/// <summary>

@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 
-using Soldevio.NoRef;
+using Soldevio;
 
 namespace ActionMan.Gui
 {
