@@ -50,9 +50,10 @@ namespace ActionMan
       IgnoreOsFlag = Arguments.FirstOrDefault(arg => arg.TrimStart('/', '-').Equals("ignoreos", StringComparison.OrdinalIgnoreCase));
       // "q" is matched case-sensitively, unlike the other switches.
       SuppressConsoleOutput = Arguments.FirstOrDefault(arg => arg.TrimStart('/', '-').Equals("q") || arg.TrimStart('/', '-').Equals("nogui", StringComparison.OrdinalIgnoreCase)) != null;
-      // The first argument without a leading slash or dash, or naming a file (a rooted path on
-      // Linux starts with a slash), is taken as the actions name, with surrounding quotes removed.
-      ActionsArgument = Arguments.Where(arg => arg.TrimStart('/', '-') == arg || File.Exists(arg)).Select(arg => arg.Trim('"')).FirstOrDefault();
+      // The first argument without a leading slash or dash, or with a slash past its first
+      // character (a rooted Linux path), is taken as the actions name, with surrounding quotes
+      // removed.
+      ActionsArgument = Arguments.Where(arg => arg.TrimStart('/', '-') == arg || arg.LastIndexOf('/') > 0).Select(arg => arg.Trim('"')).FirstOrDefault();
       // Quiet mode also implies no waiting for a key.
       SuppressConsoleInput = SuppressConsoleOutput || Arguments.FirstOrDefault(arg => arg.TrimStart('/', '-').Equals("noinput", StringComparison.OrdinalIgnoreCase)) != null;
       IgnoreErrors = Arguments.FirstOrDefault(arg => arg.TrimStart('/', '-').Equals("force", StringComparison.OrdinalIgnoreCase)) != null;
