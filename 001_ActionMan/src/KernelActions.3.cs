@@ -15,6 +15,11 @@ namespace ActionMan
 		public static RawDataManager RawDataManager { get { return new RawDataManager(ProgramLib.GetDbInfo(Db.Soldevio).CS); } }
 		public static Translator Translator { get { return new Translator(DataManager); } }
 
+		static DirectionInfo[] GetAllDirections(DataManager dm)
+		{
+			return dm.AllDirections;
+		}
+
 		/// <summary>
 		/// Prints a topic's settings as text ("dicts: A, B;" and so on), and stores it in the
 		/// variable "out" when given. The profile is matched as TopicDataEditor matches names.

@@ -18,7 +18,7 @@ namespace ActionMan
   /// </summary>
   public static class ScriptParser
   {
-    static readonly Regex Token = new Regex(@"\G\s*(?:(?<key>[^\s=""]+)=)?(?:""(?<value>[^""]*)""|(?<value>[^\s""]+))");
+    static readonly Regex Token = new Regex(@"\G\s*(?:(?<key>[^\s=""]+)=(?:""(?<value>[^""]*)""|(?<value>[^\s""]*))|""(?<value>[^""]*)""|(?<value>[^\s""]+))");
     static readonly Regex Variable = new Regex(@"^\s*(?<name>[^\s=""]+)=(?<value>.*)$");
     static readonly Regex VariableRef = new Regex(@"%(?<name>[^%\s]+)%");
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using Soldevio;
 using Soldevio.Data;
+using Soldevio.Data.Extensions;
 using Xunit;
 
 namespace ActionMan.Tests
@@ -74,14 +75,14 @@ namespace ActionMan.Tests
 				"ImportFlex dir=er db=ED path=\"%tmp%/dicts/a.txt\"",
 				"ImportLingData name=ling path=\"%tmp%/dicts/a.txt\"",
 				"ImportSynonymicSetDict path=\"%tmp%/dicts/a.txt\"",
-				"SetupEDAlphaList dir=er path=\"%tmp%/dicts/a.txt\"",
-				"ImportMemory dir=er path=\"%tmp%/mems/m1.tmx\" profile=MEDICAL locs=\"en:Medical TM;ru:Медицина\"",
-				"ImportMemories dir=er path=\"%tmp%/mems\"");
+				"SetupEDAlphaList dir=er path=\"%tmp%/dicts/a.txt\"");
 			var medical = Dm.GetTopicsForUser(ER).Single(x => x.Name == "Medical");
-			var data = Dm.GetTopicData(ER, medical.Guid);
-			Assert.Equal(new[] { "a" }, Dm.InnerGetDictionariesInfo(ER, data.Dictionaries).Select(x => x.Name));
-			Assert.Equal(new[] { "m1" }, Dm.InnerGetMemoriesInfo(ER, data.Memories).Select(x => x.Name));
+			Assert.Equal(new[] { "a" }, Dm.InnerGetDictionariesInfo(ER, Dm.GetTopicData(ER, medical.Guid).Dictionaries).Select(x => x.Name));
 			Assert.Equal(new[] { "a", "b" }, Dm.GetDictionaries(ER).Select(x => x.Name));
+			Assert.Single(StandInStore.Open(ProgramLib.GetDbInfo(Db.Soldevio).CS).Table("Permissions"));
+			Run("ImportMemory dir=er path=\"%tmp%/mems/m1.tmx\" profile=MEDICAL locs=\"en:Medical TM;ru:Медицина\"",
+				"ImportMemories dir=er path=\"%tmp%/mems\"");
+			Assert.Equal(new[] { "m1" }, Dm.InnerGetMemoriesInfo(ER, Dm.GetTopicData(ER, medical.Guid).Memories).Select(x => x.Name));
 			Assert.Equal(new[] { "m1", "m1", "m2" }, Dm.GetMemories(ER).Select(x => x.Name).OrderBy(x => x));
 			var memory = Dm.GetMemories(ER).Single(x => x.Name == "m2");
 			StandInStore.Open(ProgramLib.GetDbInfo(Db.Soldevio).CS).Add("MemoryRecords", new { DirId = ER, MemoryId = memory.Guid, Original = "Hello  world", Translation = "Привет" });

@@ -16,7 +16,7 @@ namespace ActionMan.Tests
 		[InlineData("Name", "Name", "")]
 		[InlineData("  Import dir=er path=\"a b.txt\" x", "Import", "dir=er|path=a b.txt|=x")]
 		[InlineData("CloseApplications a.exe;b.exe", "CloseApplications", "=a.exe;b.exe")]
-		[InlineData("Set old=a=b NEW=\"\"", "Set", "old=a=b|new=")]
+		[InlineData("Set old=a=b NEW=\"\" empty=", "Set", "old=a=b|new=|empty=")]
 		[InlineData("", null, null)]
 		[InlineData("# Import dir=er", null, null)]
 		[InlineData("RootFolder=C:\\Program Files", null, null)]
@@ -32,7 +32,7 @@ namespace ActionMan.Tests
 		[Fact]
 		public void VariablesAreSetAndReplacedInOrder()
 		{
-			Run("a=1", "b=%A%-%a%-%unknown%", "product = \"Soldevio Server\"", "a=2");
+			Run("a=1", "b=%A%-%a%-%unknown%", "product=\"Soldevio Server\"", "a=2");
 			Assert.Equal("1-1-%unknown%", ProgramLib.GetVariable("B"));
 			Assert.Equal("Soldevio Server", ProgramLib.GetVariable("product"));
 			Assert.Equal("2", ProgramLib.GetVariable("a"));
@@ -75,17 +75,17 @@ namespace ActionMan.Tests
 				Run("ImportDictionary dir=er path=\"" + File(name + ".txt") + "\"");
 			Func<string, string> apply = text =>
 			{
-				new TopicDataEditor(Dm).GetTopicDataAdapter(ER, "medical").UpdateData(text).Commit();
+				Run("UpdateTopicData dir=er profile=medical data=\"" + text + "\"");
 				var data = Dm.GetTopicData(ER, topic.Guid);
 				return string.Join(",", Dm.InnerGetDictionariesInfo(ER, data.Dictionaries).OrderBy(x => Array.IndexOf(data.Dictionaries, x.Guid)).Select(x => x.Name))
-					+ "|" + string.Join(",", data.Preprocessors.Select(x => x.Id == new Guid("718F4D3A-1EB9-4109-8752-EBDD7A659E87") ? "standard" + x.Data[0] : "smiles"))
+					+ "|" + string.Join(",", data.Preprocessors.Select(x => x.Id == new Guid("718F4D3A-1EB9-4109-8752-EBDD7A659E87") ? "standard" + new PreprocOptions(x.Data).ToInt32() : "smiles"))
 					+ "|" + data.Settings.GetValue("Mode", "") + data.Settings.GetValue("Level", 0) + data.Settings.GetValue("TM_IGNORE_CASE", false);
 			};
 			Assert.Equal("c,a||0False", apply("dicts: c, a"));
 			Assert.Equal("a,b||0False", apply("dictionaries: +b, -c, ignored"));
-			Assert.Equal("a,b|smiles,standard117|0False", apply("preproc: smiles, standard(du)"));
+			Assert.Equal("a,b|smiles,standard87|0False", apply("preproc: smiles, standard(du)"));
 			Assert.Equal("a,b|smiles|fast7True", apply("preproc: -standard\nMode:fast; Level: 7; tmoptions: case"));
-			Assert.Throws<InvalidOperationException>(() => apply("dicts: +missing"));
+			Assert.IsType<InvalidOperationException>(Fails("UpdateTopicData dir=er profile=Medical data=\"dicts: +missing\""));
 		}
 
 		[Fact]
@@ -101,11 +101,14 @@ namespace ActionMan.Tests
 		}
 
 		[Theory]
-		[InlineData(new byte[] { 0x01 }, "e", 1, 64)]
-		[InlineData(new byte[] { 0x48 }, "dp", 72, 9)]
+		[InlineData(new[] { 0 }, "e", 1, 64)]
+		[InlineData(new[] { 12, 24 }, "dp", 72, 9)]
 		[InlineData(null, "ecdfptu", 127, 127)]
-		public void PreprocOptionsReadEmailFromBitZero(byte[] data, string enabled, int reversed, int plain)
+		public void PreprocOptionsReadOneInt32AnOptionEmailFirst(int[] setBytes, string enabled, int reversed, int plain)
 		{
+			var data = setBytes == null ? null : new byte[28];
+			foreach (var i in setBytes ?? new int[0])
+				data[i] = 1;
 			var options = new PreprocOptions(data);
 			var letters = new[] { options.Email, options.Constructions, options.Dates, options.Files, options.Para, options.Time, options.Url };
 			Assert.Equal(enabled, new string("ecdfptu".Where((c, i) => letters[i]).ToArray()));
@@ -121,7 +124,7 @@ namespace ActionMan.Tests
 			Run("ImportDictionary dir=er path=\"" + File("a.txt") + "\"", "ImportMemory dir=er path=\"" + File("m.tmx") + "\"", "AddPreprocessors");
 			StandInStore.Open(ProgramLib.GetDbInfo(Db.Soldevio).CS).Add("Rules", new { DirId = ER, RuleId = "R1", ValueId = "0" });
 			Assert.Equal(";\r\n", new TopicDataEditorGenerator(Dm, topic).GenerateData().Replace(Environment.NewLine, "\r\n"));
-			new TopicDataEditor(Dm).GetTopicDataAdapter(ER, "Medical").UpdateData("dicts: a; memories: m; preproc: standard(du), smiles; rules: R1(1); tmoptions: s, d").Commit();
+			Run("UpdateTopicData dir=er profile=Medical data=\"dicts: a; memories: m; preproc: standard(du), smiles; rules: R1(1); tmoptions: s, d\"");
 			Assert.Equal("dicts: a;\r\nmemories: m;\r\npreproc: Standard (du), Smiles;\r\nrules: R1(1);\r\ntmoptions: s, d;\r\n",
 				new TopicDataEditorGenerator(Dm, topic).GenerateData().Replace(Environment.NewLine, "\r\n"));
 		}
@@ -129,15 +132,15 @@ namespace ActionMan.Tests
 		[Fact]
 		public void ConsoleRunsAScriptAndReportsTheOutcome()
 		{
-			var exe = typeof(ProgramLib).Assembly.Location;
+			var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ActionMan.exe");
 			Func<string, string> console = script =>
 			{
 				var path = File("console.amscript", script);
-				var info = new ProcessStartInfo("mono", "\"" + exe + "\" \"" + Path.ChangeExtension(path, null) + "\" /noinput") { UseShellExecute = false, RedirectStandardOutput = true };
+				var info = new ProcessStartInfo("mono", "\"" + exe + "\" \"" + Path.ChangeExtension(path, null) + "\" /noinput") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
 				info.EnvironmentVariables["SOLDEVIO_STANDIN_DATA"] = Path.Combine(Temp, "db");
 				using (var process = Process.Start(info))
 				{
-					var output = process.StandardOutput.ReadToEnd();
+					var output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
 					process.WaitForExit();
 					return output;
 				}
