@@ -58,6 +58,7 @@ namespace ActionMan.Tests
 			Assert.DoesNotContain(Dm.GetDirectionsForUser(), x => x.Id == "rg".PrefixToDirId());
 			Assert.Equal("mt", Dm.GetDirectionServices(ER).Single().Name);
 			Assert.Equal("a:1;b:2", Dm.SoldevioDataProvider.GetDirectionCaps(ER));
+			Assert.Equal(ER, (int)StandInStore.Open(ProgramLib.GetDbInfo(Db.Soldevio).CS).Table("Parsers").Single()["DirId"]);
 		}
 
 		[Fact]
@@ -80,9 +81,12 @@ namespace ActionMan.Tests
 			Assert.Equal(new[] { "a" }, Dm.InnerGetDictionariesInfo(ER, Dm.GetTopicData(ER, medical.Guid).Dictionaries).Select(x => x.Name));
 			Assert.Equal(new[] { "a", "b" }, Dm.GetDictionaries(ER).Select(x => x.Name));
 			Assert.Single(StandInStore.Open(ProgramLib.GetDbInfo(Db.Soldevio).CS).Table("Permissions"));
+			Assert.Equal(new[] { "LingData", "SynonymicSetDict", "EDAlphaList" }, StandInStore.Open(ProgramLib.GetDbInfo(Db.Soldevio).CS).Table("Imports").Select(x => (string)x["Kind"]));
+			Assert.Equal("Flex", (string)StandInStore.Open(ProgramLib.GetDbInfo(Db.ED).CS).Table("Imports").Single()["Kind"]);
 			Run("ImportMemory dir=er path=\"%tmp%/mems/m1.tmx\" profile=MEDICAL locs=\"en:Medical TM;ru:Медицина\"",
 				"ImportMemories dir=er path=\"%tmp%/mems\"");
 			Assert.Equal(new[] { "m1" }, Dm.InnerGetMemoriesInfo(ER, Dm.GetTopicData(ER, medical.Guid).Memories).Select(x => x.Name));
+			Assert.Equal(new[] { "en:Medical TM", "ru:Медицина" }, StandInStore.Open(ProgramLib.GetDbInfo(Db.Soldevio).CS).Table("LocalizedStrings").Select(x => x["Language"] + ":" + x["Value"]));
 			Assert.Equal(new[] { "m1", "m1", "m2" }, Dm.GetMemories(ER).Select(x => x.Name).OrderBy(x => x));
 			var memory = Dm.GetMemories(ER).Single(x => x.Name == "m2");
 			StandInStore.Open(ProgramLib.GetDbInfo(Db.Soldevio).CS).Add("MemoryRecords", new { DirId = ER, MemoryId = memory.Guid, Original = "Hello  world", Translation = "Привет" });

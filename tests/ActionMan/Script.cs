@@ -13,7 +13,7 @@ namespace ActionMan.Tests
 	/// Runs script text the way the console does (ProgramLib.RunActions), against the kernel
 	/// stand-in's databases in a temp folder (SOLDEVIO_STANDIN_DATA).
 	/// </summary>
-	public abstract class Script
+	public abstract class Script : IDisposable
 	{
 		protected static readonly int ER = "er".PrefixToDirId();
 		protected readonly string Temp = Path.Combine(Path.GetTempPath(), "actionman-test-" + Guid.NewGuid().ToString("N"));
@@ -29,6 +29,11 @@ namespace ActionMan.Tests
 			ProgramLib.SetVariable("DBSPort", "1433");
 			ProgramLib.SetVariable("db", null);
 			Run("SetupDb");
+		}
+
+		public void Dispose()
+		{
+			Directory.Delete(Temp, true);
 		}
 
 		protected DataManager Dm { get { return KernelActions.DataManager; } }
