@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Xml.Linq;
 
 namespace Soldevio.Data
 {
@@ -72,18 +73,15 @@ namespace Soldevio.Data
 		}
 
 		/// <summary>
-		/// Reads the product of a licence file written as lines "ProductId=...", "ProductName=..." and
-		/// "CodeId=...".
+		/// Reads the product of an XML licence file: the attributes id, name and codeid of its product
+		/// element.
 		/// </summary>
 		public static LicenseProductInfo ParseLicenseFile(string path)
 		{
-			var values = File.ReadAllLines(path).Select(x => x.Split(new[] { '=' }, 2)).Where(x => x.Length == 2)
-				.ToDictionary(x => x[0].Trim(), x => x[1].Trim(), StringComparer.OrdinalIgnoreCase);
-			string id, name, code;
-			if (!values.TryGetValue("ProductId", out id) || !values.TryGetValue("ProductName", out name))
+			var product = XDocument.Load(path).Descendants("product").FirstOrDefault();
+			if (product == null || product.Attribute("id") == null)
 				throw new InvalidDataException("Not a licence file: " + path);
-			values.TryGetValue("CodeId", out code);
-			return new LicenseProductInfo { ProductId = int.Parse(id), ProductName = name, CodeId = code };
+			return new LicenseProductInfo { ProductId = (int)product.Attribute("id"), ProductName = (string)product.Attribute("name"), CodeId = (string)product.Attribute("codeid") };
 		}
 	}
 
