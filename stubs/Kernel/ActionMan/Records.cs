@@ -2,7 +2,6 @@
 // administration tool (ActionMan) reads and writes through DataManager, kept in the JSON-file
 // database of StandInStore.
 using System;
-using System.Collections.Generic;
 using System.Text;
 using Newtonsoft.Json;
 
@@ -32,8 +31,7 @@ namespace Soldevio.Data
 	[Flags]
 	public enum ObjectPermissionType
 	{
-		Use = 1,
-		Edit = 2
+		Use = 1
 	}
 
 	[Flags]
