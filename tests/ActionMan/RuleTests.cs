@@ -60,7 +60,7 @@ namespace ActionMan.Tests
 			Run("AddAllCrossDirections");
 			Func<string, string> rfc = x => x.PrefixToDirId().DirIdToRFCPrefix();
 			var expected = crosses.Split('|').Select(x => x.Split(':')).Select(x => rfc(x[0]) + ": " + string.Join("+", x[1].Trim().Split('+').Select(rfc)));
-			Assert.Equal(expected.OrderBy(x => x), Lines.Where(x => x.Contains(": ") && !x.StartsWith("Cross not created")).OrderBy(x => x));
+			Assert.Equal(expected.OrderBy(x => x), Lines.Where(x => x.StartsWith("[")).OrderBy(x => x));
 			var threeHop = crosses.Split('|').Single(x => x.Count(c => c == '+') == 2).Substring(0, 2).PrefixToDirId();
 			Assert.Equal(DirectionOrigin.Cross, Dm.GetDirectionInfo(threeHop, x => x.Origin));
 			Assert.NotNull(Dm.GetGeneralTopicInfo(threeHop));
