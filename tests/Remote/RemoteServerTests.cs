@@ -20,8 +20,7 @@ namespace Soldevio.Tests.Remote
 		{
 			if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
 				Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Install, "registry"));
-			if (Environment.GetEnvironmentVariable("SOLDEVIO_STANDIN_DATA") == null)
-				Environment.SetEnvironmentVariable("SOLDEVIO_STANDIN_DATA", Path.Combine(Install, "data"));
+			Environment.SetEnvironmentVariable("SOLDEVIO_STANDIN_DATA", Path.Combine(Install, "data"));
 			var kernel = Directory.CreateDirectory(Path.Combine(Install, "Kernel")).FullName;
 			foreach (var file in new[] { "Soldevio.Remote.Server.exe", "Soldevio.Remote.Server.exe.config", "Soldevio.Types.dll", "Soldevio.dll", "Newtonsoft.Json.dll" })
 				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(kernel, file), true);
