@@ -30,7 +30,7 @@ namespace Soldevio.Tests.Remote
 				key.SetValue("DisplayVersion", "22");
 				key.SetValue("InstallLocation", Install);
 			}
-			var dm = new DataManager("Data Source=localhost;Initial Catalog=Soldevio");
+			var dm = new DataManager("Data Source=localhost,1433;Initial Catalog=Soldevio");
 			dm.SetupDirection(Gf, DirectionOrigin.Forward);
 			dm.SetupDirection(Fg, DirectionOrigin.Forward);
 			dm.CreateTopic(new TopicInfo { Guid = Topic, Name = "Remote tests", DirId = Gf });
