@@ -29,7 +29,7 @@ namespace Soldevio.Tests
 		{
 			// The remote tests lay out the install and the registry entry, and start Soldevio.dll's proxy.
 			RuntimeHelpers.RunClassConstructor(typeof(RemoteServerTests).TypeHandle);
-			var dm = new DataManager("Data Source=localhost;Initial Catalog=Soldevio");
+			var dm = new DataManager("Data Source=localhost,1433;Initial Catalog=Soldevio");
 			dm.SetupDirection(Er, DirectionOrigin.Forward);
 			dm.SetupDirection(Ge, DirectionOrigin.Forward);
 			dm.CreateTopic(new TopicInfo { Guid = Guid.NewGuid(), Name = "General", DirId = Er });

@@ -20,8 +20,7 @@ namespace Soldevio.Tests.Remote
 		{
 			if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
 				Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Install, "registry"));
-			if (Environment.GetEnvironmentVariable("SOLDEVIO_STANDIN_DATA") == null)
-				Environment.SetEnvironmentVariable("SOLDEVIO_STANDIN_DATA", Path.Combine(Install, "data"));
+			Environment.SetEnvironmentVariable("SOLDEVIO_STANDIN_DATA", Path.Combine(Install, "data"));
 			var kernel = Directory.CreateDirectory(Path.Combine(Install, "Kernel")).FullName;
 			foreach (var file in new[] { "Soldevio.Remote.Server.exe", "Soldevio.Remote.Server.exe.config", "Soldevio.Types.dll", "Soldevio.dll", "Newtonsoft.Json.dll" })
 				File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(kernel, file), true);
@@ -31,7 +30,7 @@ namespace Soldevio.Tests.Remote
 				key.SetValue("DisplayVersion", "22");
 				key.SetValue("InstallLocation", Install);
 			}
-			var dm = new DataManager("Data Source=localhost;Initial Catalog=Soldevio");
+			var dm = new DataManager("Data Source=localhost,1433;Initial Catalog=Soldevio");
 			dm.SetupDirection(Gf, DirectionOrigin.Forward);
 			dm.SetupDirection(Fg, DirectionOrigin.Forward);
 			dm.CreateTopic(new TopicInfo { Guid = Topic, Name = "Remote tests", DirId = Gf });
