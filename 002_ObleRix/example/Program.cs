@@ -3,7 +3,6 @@
 // prints what comes back; "edit" opens the provider's Edit dialog first.
 extern alias oblerix;
 using System;
-using System.Configuration;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -12,7 +11,6 @@ using oblerix::ObleRix;
 using Sdl.LanguagePlatform.Core;
 using Sdl.LanguagePlatform.TranslationMemory;
 using Sdl.LanguagePlatform.TranslationMemoryApi;
-using Soldevio.Data;
 
 namespace ObleRix.Example
 {
@@ -30,16 +28,6 @@ namespace ObleRix.Example
 				key.SetValue("DisplayVersion", "22");
 				key.SetValue("InstallLocation", home);
 			}
-			// The installed product's data: the English-Russian direction and a topic, in the kernel stand-in's store.
-			var config = ConfigurationManager.OpenExeConfiguration(Path.Combine(home, "Kernel", "Soldevio.Remote.Server.exe"));
-			var data = new DataManager(config.ConnectionStrings.ConnectionStrings["SoldevioConnectionString"].ConnectionString);
-			var dirId = Soldevio.SlidExtensions.PrefixToDirId("er");
-			if (!data.GetDirectionsForUser().Any(x => x.Id == dirId))
-			{
-				data.SetupDirection(dirId, DirectionOrigin.Forward);
-				data.CreateTopic(new TopicInfo { Guid = Guid.NewGuid(), DirId = dirId, Name = "Software" });
-			}
-
 			var factory = new ObleRixFactory();
 			var provider = factory.CreateTranslationProvider(new Uri("promtproviderppn:///"), null, null);
 			var pair = new LanguagePair(new CultureInfo("en-US"), new CultureInfo("ru-RU"));
