@@ -595,15 +595,15 @@ namespace ActionMan
         public System.EventHandler ButtonNextEventHandler;
 
         /// <summary>
-        /// Resizes the caption to the wrapped height of its text at the current width, less 4
-        /// pixels.
+        /// Resizes the caption to the wrapped height of its text at the current width (Mono draws
+        /// no line that does not fit whole).
         /// </summary>
         private void labelCaption_TextChanged(object sender, EventArgs e)
         {
             using (Graphics g = CreateGraphics())
             {
                 double height = Math.Round(g.MeasureString(labelCaption.Text, labelCaption.Font, labelCaption.Width).Height, 0);
-                labelCaption.Height = (int)height - 4;
+                labelCaption.Height = (int)height;
             }
         }
     }

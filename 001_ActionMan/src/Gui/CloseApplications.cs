@@ -36,7 +36,20 @@ namespace ActionMan.Gui
 		private string[] GetRunning()
 		{
 			var names = (Applications ?? new string[0]).Select(x => x.EndsWith(".exe") ? x.Substring(0, x.Length - 4) : x);
-			return Process.GetProcesses().Select(p => p.ProcessName.ToLowerInvariant()).Where(names.Contains).Distinct().OrderBy(x => x).ToArray();
+			return Process.GetProcesses().Select(NameOf).Where(names.Contains).Distinct().OrderBy(x => x).ToArray();
+		}
+
+		// A process that exits while the list is read has no name any more.
+		private static string NameOf(Process process)
+		{
+			try
+			{
+				return process.ProcessName.ToLowerInvariant();
+			}
+			catch (InvalidOperationException)
+			{
+				return null;
+			}
 		}
 
 		protected override void OnLoad(EventArgs e)
