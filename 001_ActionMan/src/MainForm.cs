@@ -410,7 +410,8 @@ namespace ActionMan
                         return;
 
                     // The chain is walked to its innermost exception, and _error and the logged
-                    // stack trace describe that one.
+                    // stack trace describe that one; an exception with none describes itself.
+                    _error = ex.Message;
                     while (ex.InnerException != null)
                     {
                         ex = ex.InnerException;

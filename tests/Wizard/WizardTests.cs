@@ -197,6 +197,7 @@ namespace ActionMan.Tests
 			File.Copy("/bin/sleep", program);
 			using (var running = Process.Start(program, "60"))
 			{
+				WaitFor(() => Process.GetProcessById(running.Id).ProcessName == "wizsleep");
 				Start("Welcome name=Addon", "CloseApplications other.exe;WizSleep.exe", "Done");
 				Next();
 				Assert.Equal(new[] { "wizsleep" }, Find<ListBox>("lbRunning").Items.Cast<string>());
@@ -267,6 +268,13 @@ namespace ActionMan.Tests
 			Start("Welcome name=Addon", "RunActions async=false file=\"" + Path.Combine(Temp, "bad.txt") + "\"", "Location");
 			Next();
 			Assert.Equal("Setup finished with an error: Addon must be activated first.", Find<Label>("labelText").Text);
+			Wizard.Dispose();
+
+			File.WriteAllText(Path.Combine(Temp, "bad.txt"), "NoSuchAction\n");
+			Start("Welcome name=Addon", "RunActions file=\"" + Path.Combine(Temp, "bad.txt") + "\"", "Location");
+			Next();
+			WaitFor(() => Page is Gui.Done);
+			Assert.Equal("Setup finished with an error: Unknown action: NoSuchAction", Find<Label>("labelText").Text);
 		}
 
 		[Fact]
