@@ -538,7 +538,10 @@ namespace ActionMan
             {
                 if (doneCtrl.HasProgramToRun)
                     Support.StartProcessNoPrivilege(doneCtrl.ProgramToRun);
-                if (doneCtrl.CanOpenLink)
+                // Mono opens no link through the shell, so on Linux xdg-open is asked to.
+                if (doneCtrl.CanOpenLink && Environment.OSVersion.Platform == PlatformID.Unix)
+                    Process.Start("xdg-open", doneCtrl.LinkToOpen);
+                else if (doneCtrl.CanOpenLink)
                     Process.Start(doneCtrl.LinkToOpen);
             }
             // Ends the process at once with exit code 0, from any page.
