@@ -18,8 +18,6 @@ namespace Soldevio.Tests.Remote
 		// Before RemoteProxy is first touched: its static constructor reads the registry once.
 		static RemoteServerTests()
 		{
-			if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
-				Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Install, "registry"));
 			Environment.SetEnvironmentVariable("SOLDEVIO_STANDIN_DATA", Path.Combine(Install, "data"));
 			var kernel = Directory.CreateDirectory(Path.Combine(Install, "Kernel")).FullName;
 			foreach (var file in new[] { "Soldevio.Remote.Server.exe", "Soldevio.Remote.Server.exe.config", "Soldevio.Types.dll", "Soldevio.dll", "Newtonsoft.Json.dll" })
