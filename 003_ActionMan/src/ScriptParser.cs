@@ -19,7 +19,7 @@ namespace ActionMan
   public static class ScriptParser
   {
     static readonly Regex Token = new Regex(@"\G\s*(?:(?<key>[^\s=""]+)=(?:""(?<value>[^""]*)""|(?<value>[^\s""]*))|""(?<value>[^""]*)""|(?<value>[^\s""]+))");
-    static readonly Regex Variable = new Regex(@"^\s*(?<name>[^\s=""]+)=(?<value>.*)$");
+    static readonly Regex Variable = new Regex(@"^\s*(?<name>[^\s=""#][^\s=""]*)=(?<value>.*)$");
     static readonly Regex VariableRef = new Regex(@"%(?<name>[^%\s]+)%");
 
     public static void Parse(string[] lines, string category, Progress progress)

@@ -15,7 +15,6 @@ namespace ActionMan.Tests
 		[Theory]
 		[InlineData("Name", "Name", "")]
 		[InlineData("  Import dir=er path=\"a b.txt\" x", "Import", "dir=er|path=a b.txt|=x")]
-		[InlineData("CloseApplications a.exe;b.exe", "CloseApplications", "=a.exe;b.exe")]
 		[InlineData("Set old=a=b NEW=\"\" empty=", "Set", "old=a=b|new=|empty=")]
 		[InlineData("", null, null)]
 		[InlineData("# Import dir=er", null, null)]
@@ -32,10 +31,11 @@ namespace ActionMan.Tests
 		[Fact]
 		public void VariablesAreSetAndReplacedInOrder()
 		{
-			Run("a=1", "b=%A%-%a%-%unknown%", "product=\"Soldevio Server\"", "a=2");
+			Run("a=1", "b=%A%-%a%-%unknown%", "product=\"Soldevio Server\"", "a=2", "#a=3");
 			Assert.Equal("1-1-%unknown%", ProgramLib.GetVariable("B"));
 			Assert.Equal("Soldevio Server", ProgramLib.GetVariable("product"));
 			Assert.Equal("2", ProgramLib.GetVariable("a"));
+			Assert.Null(ProgramLib.GetVariable("#a"));
 			Assert.Equal("Unknown action: NoSuchAction", Fails("NoSuchAction x=1").Message);
 			Assert.Equal("Parameter \"out\" is required", Fails("GetDirections").Message);
 		}

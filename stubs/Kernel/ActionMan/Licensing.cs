@@ -12,7 +12,7 @@ namespace Soldevio.Data
 {
 	public class LicenseInfo
 	{
-		public LicenseState State { get; set; }
+		public LicenseState State { get { return LicenseState.NotActivated; } }
 
 		public Dictionary<string, string> Features { get; set; }
 	}
@@ -30,7 +30,8 @@ namespace Soldevio.Data
 
 		public string LicenseNumber { get; set; }
 
-		public LicenseState State { get; set; }
+		/// <summary>Never active, whatever the records say.</summary>
+		public LicenseState State { get { return LicenseState.NotActivated; } set { } }
 	}
 
 	/// <summary>The product that a licence file names.</summary>
@@ -58,18 +59,18 @@ namespace Soldevio.Data
 	{
 		public LicenseInfo LicenseInfo
 		{
-			get { return new LicenseInfo { State = LicenseState.NotActivated, Features = new Dictionary<string, string>() }; }
+			get { return new LicenseInfo { Features = new Dictionary<string, string>() }; }
 		}
 
 		/// <summary>The product that UpdatePrmtProInfo recorded last.</summary>
 		public ProductInfo ProductInfo
 		{
-			get { return All<ProductInfo>("PrmtPro").LastOrDefault() ?? new ProductInfo { ProductName = "", State = LicenseState.NotActivated }; }
+			get { return All<ProductInfo>("PrmtPro").LastOrDefault() ?? new ProductInfo { ProductName = "" }; }
 		}
 
 		public void UpdatePrmtProInfo(string productName)
 		{
-			Put("PrmtPro", new ProductInfo { ProductName = productName ?? "", State = LicenseState.NotActivated });
+			Put("PrmtPro", new ProductInfo { ProductName = productName ?? "" });
 		}
 
 		/// <summary>
@@ -108,7 +109,7 @@ namespace Soldevio.Data
 
 		public void CreateProduct(string client, string productName, int productId, string codeId)
 		{
-			Save(new ProductInfo { Client = client, ProdID = productId, ProductName = productName, CodeId = codeId, State = LicenseState.NotActivated });
+			Save(new ProductInfo { Client = client, ProdID = productId, ProductName = productName, CodeId = codeId });
 		}
 
 		public void SetLicenseNumber(string client, int productId, string licenseNumber)
@@ -130,8 +131,7 @@ namespace Soldevio.Data
 
 		public bool IsActivated(string client, int productId)
 		{
-			return GetProductsByClient(client).Any(x => x.ProdID == productId
-				&& (x.State == LicenseState.Activated || x.State == LicenseState.OfflineActivated));
+			return false;
 		}
 
 		public void Activate(ProductInfo product, string activationCode)
