@@ -86,6 +86,7 @@ namespace ActionMan.Tests
 			Run("ImportMemory dir=er path=\"%tmp%/mems/m1.tmx\" profile=MEDICAL locs=\"en:Medical TM;ru:Медицина\"",
 				"ImportMemories dir=er path=\"%tmp%/mems\"");
 			Assert.Equal(new[] { "m1" }, Dm.InnerGetMemoriesInfo(ER, Dm.GetTopicData(ER, medical.Guid).Memories).Select(x => x.Name));
+			Assert.Equal(new[] { "a" }, Dm.InnerGetDictionariesInfo(ER, Dm.GetTopicData(ER, medical.Guid).Dictionaries).Select(x => x.Name));
 			Assert.Equal(new[] { "en:Medical TM", "ru:Медицина" }, StandInStore.Open(ProgramLib.GetDbInfo(Db.Soldevio).CS).Table("LocalizedStrings").Select(x => x["Language"] + ":" + x["Value"]));
 			Assert.Equal(new[] { "m1", "m1", "m2" }, Dm.GetMemories(ER).Select(x => x.Name).OrderBy(x => x));
 			var memory = Dm.GetMemories(ER).Single(x => x.Name == "m2");

@@ -154,8 +154,14 @@ namespace Soldevio.Data
 			return data;
 		}
 
+		/// <summary>Changes only the members that the update sets; a null member keeps the recorded one.</summary>
 		public void UpdateTopicData(int dirId, Guid topic, TopicData data)
 		{
+			var stored = GetTopicData(dirId, topic);
+			data = new TopicData {
+				Dictionaries = data.Dictionaries ?? stored.Dictionaries, Memories = data.Memories ?? stored.Memories,
+				Preprocessors = data.Preprocessors ?? stored.Preprocessors, Rules = data.Rules ?? stored.Rules, Settings = data.Settings ?? stored.Settings
+			};
 			Put("TopicData", new { DirId = dirId, Topic = topic, Data = data }, x => (int)x["DirId"] == dirId && Is("Topic", topic)(x));
 		}
 
