@@ -46,10 +46,9 @@ namespace Soldevio
             if (!name.EndsWith(".dll") && !name.EndsWith(".pre"))
                 name = name + ".dll";
 
-            var basePath = string.Empty;
+            // Looked up in this assembly's own folder, never in the process's current directory.
+            var basePath = Path.GetDirectoryName(typeof(K10InprocResolver).Assembly.Location);
 
-            // With an empty base path the name stays relative, so File.Exists checks against the
-            // process's current directory.
             name = Path.Combine(basePath, name);
 
             return File.Exists(name);

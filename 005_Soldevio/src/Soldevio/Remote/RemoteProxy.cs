@@ -66,10 +66,13 @@ namespace Soldevio.Remote
                     string[] keyNames = uninstallKey.GetSubKeyNames();
 
                     // Both ProductFamily and DisplayVersion must match; the first matching subkey
-                    // wins.
+                    // wins. A missing subkey or a value that is no text does not match.
                     string productKeyName = keyNames.FirstOrDefault(keyName =>
-                    (string)uninstallKey.OpenSubKey(keyName).GetValue("ProductFamily") == productFamilyName
-                    && (string)uninstallKey.OpenSubKey(keyName).GetValue("DisplayVersion") == ppnVersion);
+                    {
+                        using (RegistryKey productKey = uninstallKey.OpenSubKey(keyName))
+                            return productKey?.GetValue("ProductFamily") as string == productFamilyName
+                            && productKey.GetValue("DisplayVersion") as string == ppnVersion;
+                    });
 
                     if (!string.IsNullOrEmpty(productKeyName))
                     {
@@ -77,7 +80,9 @@ namespace Soldevio.Remote
                         // side effect of this lookup.
                         ppnProductName = productKeyName;
 
-                        string productFamilyPath = (string)uninstallKey.OpenSubKey(productKeyName).GetValue("InstallLocation");
+                        string productFamilyPath;
+                        using (RegistryKey productKey = uninstallKey.OpenSubKey(productKeyName))
+                            productFamilyPath = (string)productKey.GetValue("InstallLocation");
 
                         if (!string.IsNullOrEmpty(productFamilyPath))
                         {
@@ -103,12 +108,15 @@ namespace Soldevio.Remote
             get
             {
                 // Double-checked lock, so only one server process gets started even when several
-                // threads race here.
-                if (_singleton == null)
+                // threads race here. The field is read once into a local, since the server's exit
+                // clears it at any time.
+                RemoteProxy singleton = _singleton;
+                if (singleton == null)
                 {
                     lock (_sync)
                     {
-                        if (_singleton == null)
+                        singleton = _singleton;
+                        if (singleton == null)
                         {
 
                             Hashtable properties = new Hashtable();
@@ -123,11 +131,11 @@ namespace Soldevio.Remote
                                 ChannelServices.RegisterChannel(channel, false);
 
                             var proxy = (IRemoteServer)Activator.GetObject(typeof(IRemoteServer), String.Format("tcp://localhost:{0}/RemoteServer", port));
-                            _singleton = new RemoteProxy(process, proxy);
+                            _singleton = singleton = new RemoteProxy(process, proxy);
                         }
                     }
                 }
-                return _singleton;
+                return singleton;
             }
         }
 
@@ -151,8 +159,18 @@ namespace Soldevio.Remote
             if (!p.Start())
                 throw new InvalidOperationException("Can't create process: " + ServerPath);
             // The server must write its port number as the first line of its output; anything else
-            // makes int.Parse throw.
-            port = int.Parse(p.StandardOutput.ReadLine());
+            // makes int.Parse throw, and the server is then stopped.
+            try
+            {
+                port = int.Parse(p.StandardOutput.ReadLine());
+            }
+            catch
+            {
+                if (!p.HasExited)
+                    p.Kill();
+                p.Dispose();
+                throw;
+            }
 
             p.EnableRaisingEvents = true;
             // When the server exits the singleton is dropped, so the next Instance call starts a

@@ -1,0 +1,29 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+namespace Soldevio.Tests
+{
+	public class ResolverTests
+	{
+		/// <summary>Soldevio.dll resolves its dependencies beside itself, wherever the process stands.</summary>
+		[Theory]
+		[InlineData("Soldevio", "Soldevio.Types")]
+		public void DependenciesResolveBesideTheLibraryNotInTheCurrentFolder(string library, string dependency)
+		{
+			var resolve = Assembly.Load(library).GetType("Soldevio.K10InprocResolver").GetMethod("AssemblyResolve", BindingFlags.NonPublic | BindingFlags.Static);
+			var folder = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = Path.GetTempPath();
+			try
+			{
+				var found = (Assembly)resolve.Invoke(null, new object[] { null, new ResolveEventArgs(dependency + ", Version=1.0.0.0, Culture=neutral") });
+				Assert.Equal(dependency, found.GetName().Name);
+			}
+			finally
+			{
+				Environment.CurrentDirectory = folder;
+			}
+		}
+	}
+}
