@@ -483,7 +483,7 @@ namespace ActionMan
 
 		  /// <summary>
 		  /// Matches on AppFriendlyName, ignoring case, not on the metabase node name. A child with
-		  /// no friendly name makes the indexer throw, which ends the scan with false.
+		  /// no friendly name is passed over.
 		  /// </summary>
 		  static  bool  IIS6VDirExists(string vDirName)
 		  {
@@ -498,7 +498,7 @@ namespace ActionMan
 				  while (iisChildren.MoveNext())
 				  {
 					  DirectoryEntry iisPath = (DirectoryEntry)iisChildren.Current;
-					  if (iisPath.Properties["AppFriendlyName"][0].ToString().Equals(vDirName, StringComparison.OrdinalIgnoreCase))
+					  if (iisPath.Properties["AppFriendlyName"].Count > 0 && iisPath.Properties["AppFriendlyName"][0].ToString().Equals(vDirName, StringComparison.OrdinalIgnoreCase))
 						  return true;
 				  }
                   ProgramLib.TraceLine("Done.");
@@ -873,7 +873,7 @@ namespace ActionMan
                 AppHostAdminLibrary.IAppHostElement appPool=null;
                 for (int i = 0; i < appPoolsCollection.Count; i++)
                 {
-                    if (appPoolsCollection[i].Properties["name"].Value == appPoolName)
+                    if ((string)appPoolsCollection[i].Properties["name"].Value == appPoolName)
                     {
                         appPool = appPoolsCollection[i];
                         break;
@@ -964,7 +964,7 @@ namespace ActionMan
 				  for (int i = 0; i < collection.Count; i++)
 				  {
 					  app = collection[i];
-					  if (app.Properties["path"].Value == "/" + appName) { found = true; break; }
+					  if ((string)app.Properties["path"].Value == "/" + appName) { found = true; break; }
 				  }
 
 				  if (!found)
@@ -1053,9 +1053,9 @@ namespace ActionMan
 
 		  /// <summary>
 		  /// Deletes every app in the SiteId site whose path is "/" + appName, or whose root
-		  /// physical path starts with path. The StartsWith prefix test is case-sensitive and also
-		  /// catches sibling folders, so "C:\App" also matches "C:\App2". Pools are removed only
-		  /// after the app deletions are committed.
+		  /// physical path is the folder path or lies below it, ignoring case; a sibling folder
+		  /// such as "C:\App2" is not inside "C:\App". Pools are removed only after the app
+		  /// deletions are committed.
 		  /// </summary>
 		  static   bool  IIS7DeleteApp(string appName, string path = null, bool deletePool = false)
 		  {
@@ -1084,7 +1084,7 @@ namespace ActionMan
 							  AppHostAdminLibrary.IAppHostProperty PhysPathProp = siteElem.Collection[0].GetPropertyByName("physicalPath");
 							  if (PhysPathProp != null)
 							  {
-								  if (PhysPathProp.StringValue.StartsWith(path))
+								  if ((PhysPathProp.StringValue.TrimEnd('\\') + "\\").StartsWith(path.TrimEnd('\\') + "\\", StringComparison.OrdinalIgnoreCase))
 									  isPathContained = true;
 							  }
 						  }
@@ -1169,8 +1169,7 @@ namespace ActionMan
 		  static   string  GetASPNETPath(string Version)
 		  {
 			  
-			  RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\ASP.NET");
-
+			  using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\ASP.NET"))
 			  if (key != null)
 			  {
 				  
@@ -1183,6 +1182,7 @@ namespace ActionMan
 						  object r = key1.GetValue("DllFullPath");
 						  if (r != null)
 						  {
+							  key1.Close();
 							  return r.ToString();
 						  }
 					  }

@@ -90,7 +90,7 @@ namespace ActionMan
                             var userInfo = DataManager.InnerGetTopicsForUser(dirId).FirstOrDefault(x => x.Name == objectName);
                             if (userInfo == null)
                             {
-                                objectId = DataManager.GetTopicsForUser(dirId).FirstOrDefault(x => x.Name == objectName).Guid;
+                                objectId = (DataManager.GetTopicsForUser(dirId).FirstOrDefault(x => x.Name == objectName) ?? throw new Exception("Unknown object name: " + objectName)).Guid;
                             }
                             else
                             {
@@ -107,28 +107,28 @@ namespace ActionMan
                 case ObjectType.Dictionary:
                     if (!idAssigned)
                     {
-                        objectId = DataManager.GetDictionaries(dirId).FirstOrDefault(x => x.Name == objectName).Guid;
+                        objectId = (DataManager.GetDictionaries(dirId).FirstOrDefault(x => x.Name == objectName) ?? throw new Exception("Unknown object name: " + objectName)).Guid;
                     }
                     DataManager.ShareDictionary(dirId, objectId, permission, principals.ToArray());
                     break;
                 case ObjectType.Memory:
                     if (!idAssigned)
                     {
-                        objectId = DataManager.GetMemories(dirId).FirstOrDefault(x => x.Name == objectName).Guid;
+                        objectId = (DataManager.GetMemories(dirId).FirstOrDefault(x => x.Name == objectName) ?? throw new Exception("Unknown object name: " + objectName)).Guid;
                     }
                     DataManager.ShareMemory(dirId, objectId, permission, principals.ToArray());
                     break;
                 case ObjectType.Preprocessor:
                     if (!idAssigned)
                     {
-                        objectId = DataManager.GetPreprocessorsInfo().FirstOrDefault(x => x.Name == objectName).Guid;
+                        objectId = (DataManager.GetPreprocessorsInfo().FirstOrDefault(x => x.Name == objectName) ?? throw new Exception("Unknown object name: " + objectName)).Guid;
                     }
                     DataManager.SharePreprocessor(objectId, permission, principals.ToArray());
                     break;
                 case ObjectType.XMLTranslationRule:
                     if (!idAssigned)
                     {
-                        objectId = DataManager.GetXmlTranslationRulesInfo().FirstOrDefault(x => x.Name == objectName).Guid;
+                        objectId = (DataManager.GetXmlTranslationRulesInfo().FirstOrDefault(x => x.Name == objectName) ?? throw new Exception("Unknown object name: " + objectName)).Guid;
                     }
                     DataManager.ShareXmlTranslationRule(objectId, permission, principals.ToArray());
                     break;

@@ -338,7 +338,7 @@ namespace ActionMan
                 _error = ex.Message;
                 DefaultButtonNextAction();
             }
-            Text = Localizer.Localize(_windowTitle);
+            Text = Localizer.Localize("Title");
             labelCaption.Text = string.Format(Localizer.Localize("Caption"), _windowTitle);
         }
 
@@ -445,16 +445,22 @@ namespace ActionMan
                 // next step back to the UI thread.
                 _taskInstall = Task.Factory.StartNew(installAction).ContinueWith(x =>
                 {
-                    return Invoke(new Action(DefaultButtonNextAction));
+                    return Invoke(new Action(() =>
+                    {
+                        // Closing is allowed again once the run has ended.
+                        if (preventClosing)
+                            PreventClosing(false);
+                        DefaultButtonNextAction();
+                    }));
                 });
             }
             else
             {
                 installAction();
+                if (preventClosing)
+                    PreventClosing(false);
                 DefaultButtonNextAction();
             }
-            if (_taskInstall?.IsCompleted == true && preventClosing)
-                PreventClosing(false);
         }
 
         public void SelectLanguagePair(Dictionary<string, string> prms)

@@ -35,7 +35,8 @@ namespace ActionMan
                 // first byte becomes Email and bit 6 becomes Para.
                 BitArray bit = new BitArray(data);
                 this.preprocOptions = new int[7];
-                bit.CopyTo(this.preprocOptions, 0);
+                for (int i = 0; i < Math.Min(bit.Length, 7); i++)
+                    this.preprocOptions[i] = bit[i] ? 1 : 0;
             }
 
             this.Email = preprocOptions[0] == 1;

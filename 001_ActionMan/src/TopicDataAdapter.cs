@@ -483,9 +483,9 @@ namespace ActionMan
 				_data.Preprocessors = list.ToArray();
 			}
 
-            // Seven ints become seven bits, so the data is (7 - 1) / 8 + 1 = 1 byte, with Email in
+            // Seven flags become seven bits, so the data is (7 - 1) / 8 + 1 = 1 byte, with Email in
             // bit 0, the layout PreprocOptions reads back.
-            BitArray bit = new BitArray(preprocOptions);
+            BitArray bit = new BitArray(preprocOptions.Select(x => x == 1).ToArray());
             preprocData.Data = new byte[(bit.Length - 1) / 8 + 1];
             bit.CopyTo(preprocData.Data, 0);
 			

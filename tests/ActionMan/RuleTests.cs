@@ -84,6 +84,7 @@ namespace ActionMan.Tests
 			Assert.Equal("c,a||0False", apply("dicts: c, a"));
 			Assert.Equal("a,b||0False", apply("dictionaries: +b, -c, ignored"));
 			Assert.Equal("a,b|smiles,standard87|0False", apply("preproc: smiles, standard(du)"));
+			Assert.Equal(new byte[] { 0x75 }, Dm.GetTopicData(ER, topic.Guid).Preprocessors[1].Data);
 			Assert.Equal("a,b|smiles|fast7True", apply("preproc: -standard\nMode:fast; Level: 7; tmoptions: case"));
 			Assert.IsType<InvalidOperationException>(Fails("UpdateTopicData dir=er profile=Medical data=\"dicts: +missing\""));
 		}
@@ -101,14 +102,11 @@ namespace ActionMan.Tests
 		}
 
 		[Theory]
-		[InlineData(new[] { 0 }, "e", 1, 64)]
-		[InlineData(new[] { 12, 24 }, "dp", 72, 9)]
+		[InlineData(new byte[] { 1 }, "e", 1, 64)]
+		[InlineData(new byte[] { 0x48 }, "dp", 72, 9)]
 		[InlineData(null, "ecdfptu", 127, 127)]
-		public void PreprocOptionsReadOneInt32AnOptionEmailFirst(int[] setBytes, string enabled, int reversed, int plain)
+		public void PreprocOptionsReadOneBitAnOptionEmailFirst(byte[] data, string enabled, int reversed, int plain)
 		{
-			var data = setBytes == null ? null : new byte[28];
-			foreach (var i in setBytes ?? new int[0])
-				data[i] = 1;
 			var options = new PreprocOptions(data);
 			var letters = new[] { options.Email, options.Constructions, options.Dates, options.Files, options.Para, options.Time, options.Url };
 			Assert.Equal(enabled, new string("ecdfptu".Where((c, i) => letters[i]).ToArray()));

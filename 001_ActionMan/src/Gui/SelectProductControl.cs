@@ -75,7 +75,7 @@ namespace ActionMan.Gui
 		{
 			string uninstallRegKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
 
-			using (RegistryKey uninstallKey = Registry.LocalMachine.OpenSubKey(uninstallRegKey, true))
+			using (RegistryKey uninstallKey = Registry.LocalMachine.OpenSubKey(uninstallRegKey, false))
 			{
 				string[] subKeysNames = uninstallKey.GetSubKeyNames();
 				string lastkey = "";
@@ -87,7 +87,8 @@ namespace ActionMan.Gui
 					lastkey = keyName;
 					// A subkey matches only when every named value equals the expected string
 					// exactly. A missing value reads as null and fails.
-					return prms.All(x => (string)uninstallKey.OpenSubKey(keyName).GetValue(x.Key) == x.Value);
+					using (RegistryKey productKey = uninstallKey.OpenSubKey(keyName))
+						return prms.All(x => (string)productKey.GetValue(x.Key) == x.Value);
 				});
 
 				installedProductName = "";
