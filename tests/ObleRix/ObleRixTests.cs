@@ -1,9 +1,10 @@
 extern alias oblerix;
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Runtime.Remoting.Channels;
 using System.Windows.Forms;
 using oblerix::ObleRix;
 using oblerix::ObleRix.Connectors;
@@ -34,9 +35,6 @@ namespace Soldevio.Tests
 			dm.SetupDirection(Ge, DirectionOrigin.Forward);
 			dm.CreateTopic(new TopicInfo { Guid = Guid.NewGuid(), Name = "General", DirId = Er });
 			dm.CreateTopic(new TopicInfo { Guid = Legal, Name = "Legal", DirId = Er });
-			// That proxy and the plug-in's each register a channel named "tcp": the first is put aside, so
-			// that the plug-in's can be registered.
-			ChannelServices.UnregisterChannel(ChannelServices.GetChannel("tcp"));
 		}
 
 		static Segment Tagged()
@@ -91,6 +89,17 @@ namespace Soldevio.Tests
 
 			Assert.Equal(text, hit.TranslationProposal.TargetSegment.ToString());
 			Assert.Empty(hit.ScoringResult.AppliedPenalties);
+		}
+
+		[Fact]
+		public void ServerIsStartedAgainAfterItExits()
+		{
+			var singleton = typeof(oblerix::Soldevio.Remote.RemoteProxy).GetField("_singleton", BindingFlags.NonPublic | BindingFlags.Static);
+			var proxy = oblerix::Soldevio.Remote.RemoteProxy.Instance;
+			((Process)proxy.GetType().GetField("_process", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(proxy)).Kill();
+			Assert.True(System.Threading.SpinWait.SpinUntil(() => singleton.GetValue(null) == null, 30000));
+
+			Assert.Equal("False", oblerix::Soldevio.Remote.RemoteProxy.Instance.Invoke("CheckLicense", ""));
 		}
 
 		[Fact]

@@ -7,9 +7,10 @@ namespace Soldevio.Tests
 {
 	public class ResolverTests
 	{
-		/// <summary>Soldevio.dll resolves its dependencies beside itself, wherever the process stands.</summary>
+		/// <summary>Soldevio.dll and the plug-in each resolve their dependencies beside themselves, wherever the process stands.</summary>
 		[Theory]
 		[InlineData("Soldevio", "Soldevio.Types")]
+		[InlineData("ObleRix", "Sdl.LanguagePlatform")]
 		public void DependenciesResolveBesideTheLibraryNotInTheCurrentFolder(string library, string dependency)
 		{
 			var resolve = Assembly.Load(library).GetType("Soldevio.K10InprocResolver").GetMethod("AssemblyResolve", BindingFlags.NonPublic | BindingFlags.Static);

@@ -46,7 +46,7 @@ namespace ObleRix
 		{
 			if (null == translationProviderUri)
 			{
-				throw new ArgumentNullException("Translation provider URI is not supported.");
+				throw new ArgumentNullException("translationProviderUri", "Translation provider URI is not supported.");
 			}
 
 			// Ordinal, case-insensitive comparison, so an upper-case form of the scheme is

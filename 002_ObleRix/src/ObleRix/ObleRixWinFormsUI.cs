@@ -117,7 +117,7 @@ namespace ObleRix
 			// A null URI throws instead of returning false.
 			if (translationProviderUri == null)
 			{
-				throw new ArgumentNullException("URI not supported by the plug-in.");
+				throw new ArgumentNullException("translationProviderUri", "URI not supported by the plug-in.");
 			}
 
 			// The comparison is case-insensitive under the current culture, while the factory

@@ -34,10 +34,10 @@ namespace Soldevio
             // try to resolve by appending the common extension
             if (!name.EndsWith(".dll") && !name.EndsWith(".pre")) name = name + ".dll";
 
-            string directory = string.Empty;
+            // The file is looked up in the plug-in's own folder, not in the host's working
+            // directory.
+            string directory = Path.GetDirectoryName(typeof(K10InprocResolver).Assembly.Location);
 
-            // Combining with an empty directory leaves the name unchanged, so the file is looked
-            // up relative to the current working directory.
             name = Path.Combine(directory, name);
             return File.Exists(name);
         }

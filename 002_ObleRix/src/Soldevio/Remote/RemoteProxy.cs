@@ -40,13 +40,19 @@ namespace Soldevio.Remote
                 using (RegistryKey uninstallKey = Registry.LocalMachine.OpenSubKey(RegPathUninstall, false))
                 {
                     // Matches an uninstall entry by both ProductFamily and DisplayVersion; an
-                    // entry missing either value does not match.
-                    string productKeyName = uninstallKey.GetSubKeyNames().FirstOrDefault(keyName => ((string)uninstallKey.OpenSubKey(keyName).GetValue("ProductFamily") == productFamilyName) && ( (string)uninstallKey.OpenSubKey(keyName).GetValue("DisplayVersion")==ppnVersion));
+                    // entry missing either value, or holding one that is no text, does not match.
+                    string productKeyName = uninstallKey.GetSubKeyNames().FirstOrDefault(keyName =>
+                    {
+                        using (RegistryKey productKey = uninstallKey.OpenSubKey(keyName))
+                            return (productKey?.GetValue("ProductFamily") as string == productFamilyName) && (productKey.GetValue("DisplayVersion") as string == ppnVersion);
+                    });
                     if (!String.IsNullOrEmpty( productKeyName))
                     {
                         // Replaces the default product name with the matching registry key's name.
                         ppnProductName = productKeyName;
-                        string installFolder = (string)uninstallKey.OpenSubKey(productKeyName).GetValue("InstallLocation");
+                        string installFolder;
+                        using (RegistryKey productKey = uninstallKey.OpenSubKey(productKeyName))
+                            installFolder = (string)productKey.GetValue("InstallLocation");
                         if (!String.IsNullOrEmpty(installFolder))
                             return installFolder;
                     }
@@ -69,12 +75,15 @@ namespace Soldevio.Remote
             get
             {
                 // Double-checked lock, so only one server process and one channel are created per
-                // process.
-                if (_singleton == null)
+                // process. The field is read once into a local, since the server's exit clears it
+                // at any time.
+                RemoteProxy singleton = _singleton;
+                if (singleton == null)
                 {
                     lock (_sync)
                     {
-                        if (_singleton == null)
+                        singleton = _singleton;
+                        if (singleton == null)
                         {
                             Process process;
                             int port;
@@ -83,17 +92,19 @@ namespace Soldevio.Remote
                             // Remoting timeout in milliseconds, 60 seconds.
                             props.Add("timeout", 60000);
                             // The server is started before the channel is registered, because the
-                            // port is only known once the server has printed it.
+                            // port is only known once the server has printed it. The channel is
+                            // registered once, as a restarted server is reached through it too.
                             process = RunServer(out port);
-                            ChannelServices.RegisterChannel(new TcpChannel(props, null, null), false);
+                            if (ChannelServices.GetChannel("tcp") == null)
+                                ChannelServices.RegisterChannel(new TcpChannel(props, null, null), false);
 
                             var proxy = (Remote.IRemoteServer)Activator.GetObject(typeof(Remote.IRemoteServer), String.Format("tcp://localhost:{0}/RemoteServer", port));
-                            _singleton = new RemoteProxy(process, proxy);
+                            _singleton = singleton = new RemoteProxy(process, proxy);
                         }
                     }
                 }
 
-                return _singleton;
+                return singleton;
             }
         }
 
@@ -118,14 +129,23 @@ namespace Soldevio.Remote
             }
 
             // The first line the server writes to stdout must be the port number; anything else
-            // makes Parse throw.
-            port = Int32.Parse(p.StandardOutput.ReadLine());
+            // makes Parse throw, and the server is then stopped.
+            try
+            {
+                port = Int32.Parse(p.StandardOutput.ReadLine());
+            }
+            catch
+            {
+                if (!p.HasExited)
+                    p.Kill();
+                p.Dispose();
+                throw;
+            }
 
             p.EnableRaisingEvents = true;
             p.Exited += new EventHandler((sender, e) =>
                     {
-                    // When the server exits, the next access to Instance starts a new server and
-                    // registers a further channel.
+                    // When the server exits, the next access to Instance starts a new server.
                     _singleton = null;
                     });
 
