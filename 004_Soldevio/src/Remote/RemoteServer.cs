@@ -21,20 +21,24 @@ namespace Soldevio.Remote
 	public class RemoteServer : MarshalByRefObject, IRemoteServer
 	{
 		private SoldevioTranslator _tr;
+		private readonly object _trSync = new object();
 		public SoldevioTranslator SoldevioTranslator
 		{
 			get
 			{
-				// Created on first use under the current Windows user; two concurrent first calls
-				// may each create one.
-				if (_tr == null)
+				// Created once, on first use, under the current Windows user; concurrent first
+				// calls wait for that one.
+				lock (_trSync)
 				{
-					var user = WindowsIdentity.GetCurrent().Name;
+					if (_tr == null)
+					{
+						var user = WindowsIdentity.GetCurrent().Name;
 
-					_tr = new SoldevioTranslator(user, true);
+						_tr = new SoldevioTranslator(user, true);
+					}
+
+					return _tr;
 				}
-
-				return _tr;
 			}
 		}
 
@@ -143,9 +147,10 @@ namespace Soldevio.Remote
 					result = sr.ReadToEnd();
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				// Failures yield an empty string; the temp files are still removed.
+				// Failures are logged and yield an empty string; the temp files are still removed.
+				Logger.Write(ex);
 				result = string.Empty;
 			}
 			finally
