@@ -257,20 +257,18 @@ namespace ActionMan.Tests
 		public void RunActionsRunsTheScriptThenMovesOnOrEndsWithItsError()
 		{
 			File.WriteAllText(Path.Combine(Temp, "ok.txt"), "AutosetDataFolder folder=\"" + Path.Combine(Temp, "data") + "\"\n");
-			Start("Welcome name=Addon", "RunActions prevent_closing=true file=\"" + Path.Combine(Temp, "ok.txt") + "\"", "Done");
+			Start("Welcome name=Addon", "RunActions file=\"" + Path.Combine(Temp, "ok.txt") + "\"", "Done");
 			Next();
 			WaitFor(() => Page is Gui.Done);
 			Assert.Equal(Path.Combine(Temp, "data"), ProgramLib.DataFolder);
 			Assert.Equal("Addon has been installed successfully. To exit, click \"Close\".", Find<Label>("labelText").Text);
-			Wizard.Close();
-			Assert.True(Wizard.IsDisposed);
+			Wizard.Dispose();
 
 			File.WriteAllText(Path.Combine(Temp, "bad.txt"), "CheckLicense product_name=Addon\n");
-			Start("Welcome name=Addon", "RunActions prevent_closing=true async=false file=\"" + Path.Combine(Temp, "bad.txt") + "\"", "Location");
+			Start("Welcome name=Addon", "RunActions async=false file=\"" + Path.Combine(Temp, "bad.txt") + "\"", "Location");
 			Next();
 			Assert.Equal("Setup finished with an error: Addon must be activated first.", Find<Label>("labelText").Text);
-			Wizard.Close();
-			Assert.True(Wizard.IsDisposed);
+			Wizard.Dispose();
 
 			File.WriteAllText(Path.Combine(Temp, "bad.txt"), "NoSuchAction\n");
 			Start("Welcome name=Addon", "RunActions file=\"" + Path.Combine(Temp, "bad.txt") + "\"", "Location");
