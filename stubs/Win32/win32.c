@@ -1,6 +1,6 @@
 /* Stand-in for the Windows system libraries kernel32 and user32: only the calls ActionMan makes
    (AllocConsole, GetSystemMenu, EnableMenuItem), mapped by Mono <dllmap> entries in
-   ActionMan.exe.config. Built by gcc from 001_ActionMan/ActionMan.csproj. */
+   ActionMan.exe.config. Built by gcc from ActionMan/ActionMan.csproj. */
 #include <stdint.h>
 
 #define MAX_ITEMS 64
