@@ -26,7 +26,7 @@ namespace ObleRix
 		{
 			// Each provider gets its own URI builder with the plug-in scheme. The factory and the
 			// UI accept only URIs with this scheme.
-			mUriBuilder = new TranslationProviderUriBuilder(ObleRixSheme);
+			mUriBuilder = new TranslationProviderUriBuilder(ObleRixScheme);
 			// The connector keeps the builder of the most recently constructed provider, so a
 			// later instance replaces it for every caller.
 			ConnectorSingleton.Instance.UriBuilder = mUriBuilder;
@@ -365,6 +365,6 @@ namespace ObleRix
         /// <summary>
         /// Defines the URI scheme of current TranslationProvider, also known as Protocol.
         /// </summary>
-        public static readonly string ObleRixSheme = "promtproviderppn";
+        public static readonly string ObleRixScheme = "promtproviderppn";
     }
 }

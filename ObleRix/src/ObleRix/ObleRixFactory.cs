@@ -53,7 +53,7 @@ namespace ObleRix
 			// accepted too.
 			return String.Equals(
 				   translationProviderUri.Scheme,
-				   ObleRixClass.ObleRixSheme,
+				   ObleRixClass.ObleRixScheme,
 				   StringComparison.OrdinalIgnoreCase);
 		}
 	}

@@ -124,7 +124,7 @@ namespace ObleRix
 			// compares ordinally.
 			return String.Equals(
 				translationProviderUri.Scheme,
-				ObleRixClass.ObleRixSheme,
+				ObleRixClass.ObleRixScheme,
 				StringComparison.CurrentCultureIgnoreCase);
 		}
 
