@@ -25,7 +25,7 @@ namespace Soldevio.Tests
 		public void TranslatedMarkupBecomesTagsAndAnIdLessTagStaysText()
 		{
 			var direction = new ObleRixLanguageDirection(null, EnRu);
-			var xliff2Segment = typeof(ObleRixLanguageDirection).GetMethod("Xliff2Segement", BindingFlags.NonPublic | BindingFlags.Instance);
+			var xliff2Segment = typeof(ObleRixLanguageDirection).GetMethod("Xliff2Segment", BindingFlags.NonPublic | BindingFlags.Instance);
 			var source = "a<1 id=\"1\">b</1><2 id=\"2\"/><3 id=\"3\" text-equiv=\"x\"/><b>c<4 id=4/>d";
 
 			var elements = ((Segment)xliff2Segment.Invoke(direction, new object[] { source })).Elements;

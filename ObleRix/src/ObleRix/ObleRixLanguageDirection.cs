@@ -126,7 +126,7 @@ namespace ObleRix
 				{                      
 					// Delimiters are stripped before tag parsing so they are not read as tags. An
 					// empty engine result adds no hit at all.
-					var srchSeg = Xliff2Segement(RemoveParDelims(res));
+					var srchSeg = Xliff2Segment(RemoveParDelims(res));
 					// Decoding the translated string if it was encoded
 					for (int i = 0; i < srchSeg.Elements.Count; i++)
 					{
@@ -234,7 +234,7 @@ namespace ObleRix
 		/// </summary>
 		/// <param name="xliffString"></param>
 		/// <returns>Segment</returns>
-		Segment Xliff2Segement(String xliffString)
+		Segment Xliff2Segment(String xliffString)
 		{
 			// Any exception while parsing discards the partial result and returns the whole string
 			// as a single Text element.
