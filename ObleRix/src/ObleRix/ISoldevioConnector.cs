@@ -12,7 +12,7 @@ namespace ObleRix
     /// </summary>
     public interface ISoldevioConnector {
         bool		Connect							( string clientName , string title);
-        string		TranslateText					( string text, Int32 dirId , string tempate);
+        string		TranslateText					( string text, Int32 dirId , string template);
         string		GetDirName						(Int32 index);
         Int32		GetDirID							(Int16 index);
         string		GetTmplName						(Int16 index);

@@ -48,9 +48,9 @@ namespace ObleRix.Connectors
 			return RemoteProxy.Instance.Invoke(command, JsonConvert.SerializeObject(parameters)) ?? String.Empty;
 		}
 
-		public string TranslateText(string text, Int32 dirId, string tempate)
+		public string TranslateText(string text, Int32 dirId, string template)
 		{
-			var par = new P4TTranslateFormatParameters { Text = text, DirId = dirId, Topic = String.IsNullOrEmpty(tempate) ? Guid.Empty : new Guid(tempate) };
+			var par = new P4TTranslateFormatParameters { Text = text, DirId = dirId, Topic = String.IsNullOrEmpty(template) ? Guid.Empty : new Guid(template) };
 			return Invoke("P4TTranslateFormat", par);
 		}
 
