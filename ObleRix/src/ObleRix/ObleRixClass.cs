@@ -318,8 +318,7 @@ namespace ObleRix
 			dirID = sourceSLID.MakeDirId(targetSLID);
 			// FirstOrDefault yields 0 when the ID is absent, which is the same value as "no
 			// match".
-			int matchedId = availableDirIDs.FirstOrDefault(x => x == dirID);
-			if (matchedId != 0)
+			if (availableDirIDs.FirstOrDefault(x => x == dirID) != 0)
 			{
 				return dirID;
 			}

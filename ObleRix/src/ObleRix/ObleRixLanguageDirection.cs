@@ -250,8 +250,7 @@ namespace ObleRix
 				{
 					if (tag.StartPos > curPos)
 					{
-						Text txt = new Text(xliffString.Substring(curPos, tag.StartPos - curPos));
-						result.Add(txt);
+						result.Add(new Text(xliffString.Substring(curPos, tag.StartPos - curPos)));
 					}
 					Tag t = new Tag();
 					// In a closing tag, the part after "/" is the anchor. A non-numeric name
@@ -312,8 +311,7 @@ namespace ObleRix
 				// Any text after the last tag is kept as a final Text element.
 				if (curPos < xliffString.Length)
 				{
-					Text txt = new Text(xliffString.Substring(curPos));
-					result.Add(txt);
+					result.Add(new Text(xliffString.Substring(curPos)));
 				}
 				return result;
 			}
@@ -356,8 +354,7 @@ namespace ObleRix
 			// tagged.
 			if (formattingPenalty)
 			{
-				Penalty p = new Penalty(PenaltyType.MissingFormatting, 1);
-				searchResult.ScoringResult.ApplyPenalty(p);
+				searchResult.ScoringResult.ApplyPenalty(new Penalty(PenaltyType.MissingFormatting, 1));
 			}
 			return searchResult;
 		}
@@ -480,8 +477,7 @@ namespace ObleRix
 				// IndexOutOfRangeException.
 				if (mask == null || mask[idx])
 				{
-					SearchResults sResults = SearchTranslationUnit(settings, tu);
-					results.Add(sResults);
+					results.Add(SearchTranslationUnit(settings, tu));
 				}
 				else
 				{

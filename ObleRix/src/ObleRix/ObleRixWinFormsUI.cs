@@ -25,9 +25,7 @@ namespace ObleRix
 		{
 			// No dialog is shown. A single new provider is returned regardless of the language
 			// pairs.
-			ObleRixClass obleRix = new ObleRixClass();
-
-			return new ITranslationProvider[] { obleRix };
+			return new ITranslationProvider[] { new ObleRixClass() };
 		}
 
 		/// <summary>
