@@ -306,7 +306,6 @@ namespace ObleRix
 			for (short i = 0; i < ConnectorSingleton.Instance.DirsCount; i += 1)
 			{
 				int otherDirID = ConnectorSingleton.Instance.GetDirID(i);
-				string dirName = ConnectorSingleton.Instance.GetDirName(i);
 				if (dirID == otherDirID)
 				{
 					return dirID;
