@@ -52,20 +52,20 @@ namespace ObleRix
             try
 			{
 				int desiredLangCount = languagePairs.Length;
-				int[] dirID = new int[desiredLangCount];
+				int[] dirIDs = new int[desiredLangCount];
 				for (int k = 0; k < desiredLangCount; k += 1)
 				{
 					// Pairs with no installed direction map to 0 and are passed on as 0.
-					dirID[k] = ObleRixClass.LanguagePair2DirID(languagePairs[k]);
+					dirIDs[k] = ObleRixClass.LanguagePair2DirID(languagePairs[k]);
 				}
 				// The active direction is set only when exactly one pair is edited. With several
 				// pairs, the previous active ID is kept.
 				if (desiredLangCount == 1)
 				{
-					ConnectorSingleton.Instance.ActiveDirId = dirID[0];
+					ConnectorSingleton.Instance.ActiveDirId = dirIDs[0];
 				}
 				// The topic settings for all requested directions are edited in one call.
-				ConnectorSingleton.Instance.DlgEditTopicForDirections(dirID);
+				ConnectorSingleton.Instance.DlgEditTopicForDirections(dirIDs);
 				return true;
 			}
 			catch (Exception)
