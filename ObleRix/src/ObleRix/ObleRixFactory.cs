@@ -12,7 +12,7 @@ namespace ObleRix
 		/// <summary>
 		/// Creates an ITranslationProvider based on the specified URI.
 		/// </summary>
-		/// <param name="uri">The URI identifying the specific plug-in to be returned.</param>
+		/// <param name="translationProviderUri">The URI identifying the specific plug-in to be returned.</param>
 		/// <param name="translationProviderState">Specifies the state of the plugin.
 		/// Can be null, as not all plugins have relevant state.</param>
 		/// <param name="credentialStore">A credential store that might be used to access the credential information.

@@ -431,7 +431,7 @@ namespace ObleRix
 		/// Searches a given TranslationUnit instance in a provider.
 		/// </summary>
 		/// <param name="settings"></param>
-		/// <param name="segment">TranslationUnit to be searched.</param>
+		/// <param name="translationUnit">TranslationUnit to be searched.</param>
 		/// <returns>SearchResult </returns>
 		/// <exception cref="System.ArgumentNullException"></exception>
 		/// <exception cref="System.ObjectDisposedException"></exception>
@@ -444,7 +444,7 @@ namespace ObleRix
 		/// Searches a list of TranslationUnit instances in a provider.
 		/// </summary>
 		/// <param name="settings"></param>
-		/// <param name="segment">an array of TranslationUnit instances.</param>
+		/// <param name="translationUnits">an array of TranslationUnit instances.</param>
 		/// <returns>SearchResult </returns>
 		/// <exception cref="System.ArgumentNullException"></exception>
 		/// <exception cref="System.ObjectDisposedException"></exception>
