@@ -18,11 +18,11 @@ namespace ActionMan
         {
           // A string built from the setup server and port variables takes precedence over the
           // config file.
-          string App2CS = ProgramLib.MakeCS(Name);
-          if (string.IsNullOrEmpty(App2CS))
+          string connectionString = ProgramLib.MakeCS(Name);
+          if (string.IsNullOrEmpty(connectionString))
             // example: .../SOLDEVIO/Clients/Desktop/Soldevio.Desktop.exe.config
-            App2CS = (from element in XDocument.Load(ProgramLib.AnyConfigPath).Descendants("add") where (string)element.Attribute("name") == CSName select element).Single().Attribute("connectionString").Value;
-          _cs = App2CS;
+            connectionString = (from element in XDocument.Load(ProgramLib.AnyConfigPath).Descendants("add") where (string)element.Attribute("name") == CSName select element).Single().Attribute("connectionString").Value;
+          _cs = connectionString;
         }
         return _cs;
       }

@@ -105,11 +105,11 @@ namespace ActionMan
         SecurityIdentifier everyoneId = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
         // One rule grants access to the folder itself; the inherit-only rule below passes the same
         // right down to child folders and files.
-        FileSystemAccessRule existhingRule = new FileSystemAccessRule(everyoneId, FileSystemRights.FullControl, AccessControlType.Allow);
-        FileSystemAccessRule newRule = new FileSystemAccessRule(everyoneId, FileSystemRights.FullControl,
+        FileSystemAccessRule folderRule = new FileSystemAccessRule(everyoneId, FileSystemRights.FullControl, AccessControlType.Allow);
+        FileSystemAccessRule childrenRule = new FileSystemAccessRule(everyoneId, FileSystemRights.FullControl,
               InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.InheritOnly, AccessControlType.Allow);
-        dSecurity.AddAccessRule(existhingRule);
-        dSecurity.AddAccessRule(newRule);
+        dSecurity.AddAccessRule(folderRule);
+        dSecurity.AddAccessRule(childrenRule);
         dInfo.SetAccessControl(dSecurity);
       }
       else if (File.Exists(path))

@@ -287,11 +287,11 @@ namespace ActionMan
 
         public static void UpdatePrmtPro(Dictionary<string, string> prms)
         {
-            var ProductName = Parameters.GetOptional(prms, "productname", null);
+            var productName = Parameters.GetOptional(prms, "productname", null);
             // The update runs on the PrmtPro thread, and a null product name is passed through.
             PrmtProThread.Instance.Invoke(new Action(() =>
             {
-                DataManager.UpdatePrmtProInfo(ProductName);
+                DataManager.UpdatePrmtProInfo(productName);
             }));
         }
 

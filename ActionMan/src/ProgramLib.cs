@@ -193,11 +193,11 @@ namespace ActionMan
     public static string GetVariable(string name)
     {
       // Variable names are case-insensitive because both get and set lower-case them.
-      var _name = name.ToLowerInvariant();
+      var key = name.ToLowerInvariant();
       // Built-in names are used only when no variable of that name has been set, so a stored value
       // overrides them.
-      if (!_variables.ContainsKey(_name))
-        switch (_name)
+      if (!_variables.ContainsKey(key))
+        switch (key)
         {
           case "installdatafolder": return InstallDataFolder;
           case "myfolder": return MyFolder;
@@ -206,7 +206,7 @@ namespace ActionMan
           case "machinename": return Environment.MachineName;
           default: return null;
         }
-      return _variables[_name];
+      return _variables[key];
     }
 
     public static void SetVariable(string name, string value) { _variables[name.ToLowerInvariant()] = value; }

@@ -531,9 +531,9 @@ namespace ActionMan
 
 			if (oldRules != null)
 			{
-				foreach (var oldRuleX in oldRules)
+				foreach (var oldRule in oldRules)
 				{
-					_data.Rules.First(x => x.RuleId == oldRuleX.RuleId).ValueId = oldRuleX.ValueId;
+					_data.Rules.First(x => x.RuleId == oldRule.RuleId).ValueId = oldRule.ValueId;
 				}
 			}
 

@@ -70,13 +70,13 @@ namespace ActionMan
             {
                 foreach (var topicInfo in _man.InnerGetTopicsForUser(dirId))
                 {
-                    if (names == null || names.Length == 0 || IsTopicFiltered(names, topicInfo))
+                    if (names == null || names.Length == 0 || MatchesAnyFilter(names, topicInfo))
                         yield return new TopicDataAdapter(_man, topicInfo, _man.GetTopicData(dirId, topicInfo.Guid));
                 }
             }
         }
 
-        private static bool IsTopicFiltered(string[] filters, TopicInfo ti)
+        private static bool MatchesAnyFilter(string[] filters, TopicInfo ti)
         {
             Match m;
             foreach (var f in filters)
