@@ -232,13 +232,13 @@ namespace ActionMan
 						  {
 							  case AuthMode.Anonymous:
 
-								  int AitFlag = Values[i] == true ? 1 : 0;
-								  authFlags = authFlags | AitFlag;
+								  int anonymousFlag = Values[i] ? 1 : 0;
+								  authFlags = authFlags | anonymousFlag;
 								  break;
 							  case AuthMode.Windows:									 
 								  
-									  int awitFlag = Values[i] == true ? 4 : 0;
-									  authFlags = authFlags | awitFlag;
+									  int windowsFlag = Values[i] ? 4 : 0;
+									  authFlags = authFlags | windowsFlag;
 									  break;
 								  
 							  default:
@@ -678,19 +678,19 @@ namespace ActionMan
 			  try
 			  {
 				  ProgramLib.TraceLine("Allowing ASP.NET v4.0 in ASP:");
-				  bool founded = false;
+				  bool found = false;
 				  DirectoryEntry iisroot = new DirectoryEntry(IIS6Root);
 				  for (int i = 0; i < iisroot.Properties["WebSvcExtRestrictionList"].Count; i++)
 				  {
-					  string retrive = iisroot.Properties["WebSvcExtRestrictionList"][i].ToString();
-					  if (retrive.ToLower().Contains("aspnet_isapi.dll") && retrive.ToLower().Contains("v4.0"))
+					  string restriction = iisroot.Properties["WebSvcExtRestrictionList"][i].ToString();
+					  if (restriction.ToLower().Contains("aspnet_isapi.dll") && restriction.ToLower().Contains("v4.0"))
 					  {
-						  iisroot.Properties["WebSvcExtRestrictionList"][i] = "1" + retrive.Substring(1);
-						  founded = true;
+						  iisroot.Properties["WebSvcExtRestrictionList"][i] = "1" + restriction.Substring(1);
+						  found = true;
 					  }
 				  }
 
-				  if (founded)
+				  if (found)
 				  {
 					  iisroot.CommitChanges();
                       ProgramLib.TraceLine("Done.");
@@ -1033,8 +1033,8 @@ namespace ActionMan
 
 				  for (int i = 0; i < appPools.Collection.Count; i++)
 				  {
-					  AppHostAdminLibrary.IAppHostProperty AppNameProp = appPools.Collection[i].GetPropertyByName("name");
-					  if ((AppNameProp != null) && (AppNameProp.StringValue == poolName))
+					  AppHostAdminLibrary.IAppHostProperty poolNameProp = appPools.Collection[i].GetPropertyByName("name");
+					  if ((poolNameProp != null) && (poolNameProp.StringValue == poolName))
 					  {
 						  appPools.Collection.DeleteElement(i);
 						  break;
@@ -1064,7 +1064,7 @@ namespace ActionMan
 				  ProgramLib.TraceLine(string.Format("\tname: {0}:", appName));
 			  if (!string.IsNullOrEmpty(path))
 				  ProgramLib.TraceLine(string.Format("\tpath: {0}:", path));
-			  List<string> url = new List<string>();
+			  List<string> poolNames = new List<string>();
 			  try
 			  {
 				  AppHostAdminLibrary.IAppHostWritableAdminManager AdminMgr = (AppHostAdminLibrary.AppHostWritableAdminManager)
@@ -1076,12 +1076,12 @@ namespace ActionMan
 				  for (int i = 0; i < site.Collection.Count; i++)
 				  {
 					  bool isPathContained = false;
-					  AppHostAdminLibrary.IAppHostElement siteElem = site.Collection[i];
+					  AppHostAdminLibrary.IAppHostElement app = site.Collection[i];
 					  if (path != null)
 					  {
-						  if (siteElem.Collection.Count > 0)
+						  if (app.Collection.Count > 0)
 						  {
-							  AppHostAdminLibrary.IAppHostProperty PhysPathProp = siteElem.Collection[0].GetPropertyByName("physicalPath");
+							  AppHostAdminLibrary.IAppHostProperty PhysPathProp = app.Collection[0].GetPropertyByName("physicalPath");
 							  if (PhysPathProp != null)
 							  {
 								  if ((PhysPathProp.StringValue.TrimEnd('\\') + "\\").StartsWith(path.TrimEnd('\\') + "\\", StringComparison.OrdinalIgnoreCase))
@@ -1090,7 +1090,7 @@ namespace ActionMan
 						  }
 					  }
 
-					  AppHostAdminLibrary.IAppHostProperty AppNameProp = siteElem.GetPropertyByName("path");
+					  AppHostAdminLibrary.IAppHostProperty AppNameProp = app.GetPropertyByName("path");
 					  if (AppNameProp != null)
 					  {
 						  if (((!string.IsNullOrEmpty(appName)) && (AppNameProp.StringValue == "/" + appName)) || isPathContained)
@@ -1098,9 +1098,9 @@ namespace ActionMan
 							  site.Collection.DeleteElement(i);
 							  if (deletePool)
 							  {
-								  AppHostAdminLibrary.IAppHostProperty appProp = siteElem.GetPropertyByName("applicationPool");
-								  if (appProp != null)
-									  url.Add(appProp.StringValue);
+								  AppHostAdminLibrary.IAppHostProperty poolProp = app.GetPropertyByName("applicationPool");
+								  if (poolProp != null)
+									  poolNames.Add(poolProp.StringValue);
 							  }
 							  // Deleting shifts the next element down into index i, so the index
 							  // steps back to look at it again.
@@ -1113,7 +1113,7 @@ namespace ActionMan
 
 				  // These pools are removed through DeleteAppPool after the commit, in a separate
 				  // commit each. A pool still used by another app is removed anyway.
-				  foreach (string poolName in url)
+				  foreach (string poolName in poolNames)
 				  {
 					  DeleteAppPool(poolName);
 				  }
@@ -1176,17 +1176,17 @@ namespace ActionMan
 				  string[] names = key.GetSubKeyNames();
 				  foreach (string sname in names)
 				  {
-					  RegistryKey key1 = key.OpenSubKey(sname, false);
-					  if (key1.ToString().Contains(@"ASP.NET\" + Version))
+					  RegistryKey subKey = key.OpenSubKey(sname, false);
+					  if (subKey.ToString().Contains(@"ASP.NET\" + Version))
 					  {
-						  object r = key1.GetValue("DllFullPath");
-						  if (r != null)
+						  object dllPath = subKey.GetValue("DllFullPath");
+						  if (dllPath != null)
 						  {
-							  key1.Close();
-							  return r.ToString();
+							  subKey.Close();
+							  return dllPath.ToString();
 						  }
 					  }
-					  key1.Close();
+					  subKey.Close();
 				  }
 			  }
 			  return "";
@@ -1198,7 +1198,7 @@ namespace ActionMan
 		  /// none exists. It throws if no aspnet map was rewritten or if no 4.0 path was found, and
 		  /// in both cases nothing is committed.
 		  /// </summary>
-		  static   void  IIS6SetASPNetVersion(System.DirectoryServices.DirectoryEntry siteDE, string FrameworkVer)
+		  static   void  IIS6SetASPNetVersion(System.DirectoryServices.DirectoryEntry vDir, string FrameworkVer)
 		  {
               ProgramLib.TraceLine("Setting ASP vesrsion to: " + FrameworkVer);
 
@@ -1208,16 +1208,16 @@ namespace ActionMan
 				  throw new Exception("Cannot find path for ASP.Net version " + FrameworkVer.ToString());
 			  }
 
-			  bool retStatus = false;
-			  bool svcFounded = false;
+			  bool aspNetMapChanged = false;
+			  bool svcFound = false;
 
-			  for (int i = 0; i < siteDE.Properties["ScriptMaps"].Count; i++)
+			  for (int i = 0; i < vDir.Properties["ScriptMaps"].Count; i++)
 			  {
-				  string tmpStr = siteDE.Properties["ScriptMaps"][i].ToString();
-				  if (tmpStr.ToLower().Contains("aspnet_isapi.dll"))
+				  string scriptMap = vDir.Properties["ScriptMaps"][i].ToString();
+				  if (scriptMap.ToLower().Contains("aspnet_isapi.dll"))
 				  {
 					  //pos1 = ',', start after this...
-					  int pos1 = tmpStr.IndexOf(",");
+					  int pos1 = scriptMap.IndexOf(",");
 					  if (pos1 >= 0)
 					  {
 						  // The file name is the text between the first and second commas. For
@@ -1225,36 +1225,36 @@ namespace ActionMan
 						  // "C:\x\aspnet_isapi.dll".
 						  pos1++;
 						  //pos2 = ',', stop before this...
-						  int pos2 = tmpStr.IndexOf(",", pos1 + 1);
+						  int pos2 = scriptMap.IndexOf(",", pos1 + 1);
 						  if (pos2 >= 0)
 						  {
-							  string strFileName = tmpStr.Substring(pos1, pos2 - pos1);
+							  string strFileName = scriptMap.Substring(pos1, pos2 - pos1);
 							  // Replace changes every occurrence of the old file name in the
 							  // entry, not only the field that was just found.
-							  tmpStr = tmpStr.Replace(strFileName, pathname);
-							  if(tmpStr.StartsWith(".svc", StringComparison.OrdinalIgnoreCase))
+							  scriptMap = scriptMap.Replace(strFileName, pathname);
+							  if(scriptMap.StartsWith(".svc", StringComparison.OrdinalIgnoreCase))
 							  {
-								  svcFounded = true;
+								  svcFound = true;
 							  }
-							  siteDE.Properties["ScriptMaps"][i] = tmpStr;
+							  vDir.Properties["ScriptMaps"][i] = scriptMap;
 
-							  retStatus = true;
+							  aspNetMapChanged = true;
 						  }
 					  }
 				  }
 			  }
 
-			  if (!svcFounded)
+			  if (!svcFound)
 			  {
-				  siteDE.Properties["ScriptMaps"].Add(".svc," + pathname + ",1,GET,HEAD,POST,DEBUG");	
+				  vDir.Properties["ScriptMaps"].Add(".svc," + pathname + ",1,GET,HEAD,POST,DEBUG");	
 			  }
 
-			  if (!retStatus)
+			  if (!aspNetMapChanged)
 			  {
 				  throw new Exception("Changing IIS6 ASP.Net version failed.");
 			  }
 				
-			  siteDE.CommitChanges();
+			  vDir.CommitChanges();
 			  ProgramLib.TraceLine("Done.");
 		  }
     }
