@@ -221,7 +221,7 @@ namespace ActionMan
 				  DirectoryEntry vDir = new DirectoryEntry(appPath);
 				  // Only a VirtualDir node gets the setting. Anything else, such as a plain web
 				  // directory, returns false without making a change.
-				  if (vDir.SchemaClassName.ToString().EndsWith("VirtualDir"))
+				  if (vDir.SchemaClassName.EndsWith("VirtualDir"))
 				  {
 					  // Anonymous adds bit 1 and Windows adds bit 4. For example, both set to true
 					  // gives 1 | 4 = 5, the same value IIS6CreateVDir writes.
@@ -599,7 +599,7 @@ namespace ActionMan
 				  DirectoryEntry iisroot = new DirectoryEntry(IIS6AppsRoot);
 				  iisroot.AuthenticationType = AuthenticationTypes.Secure;
 
-				  string schemaClassName = iisroot.SchemaClassName.ToString();
+				  string schemaClassName = iisroot.SchemaClassName;
 
 				  // The root of a site has schema class IIsWebServer, and Replace turns "Service"
 				  // into "VirtualDir". The node must be a server or a virtual directory, or
@@ -996,7 +996,7 @@ namespace ActionMan
 			  try
 			  {
 				  DirectoryEntry vDir = new DirectoryEntry(appPath);
-				  if (vDir.SchemaClassName.ToString().EndsWith("VirtualDir"))
+				  if (vDir.SchemaClassName.EndsWith("VirtualDir"))
 				  {
 					  vDir.Properties["AppPoolId"][0] = appPoolName;
 					  vDir.CommitChanges();
@@ -1205,7 +1205,7 @@ namespace ActionMan
 			  string pathname = GetASPNETPath(FrameworkVer);
 			  if (pathname.Length == 0)
 			  {                
-				  throw new Exception("Cannot find path for ASP.Net version " + FrameworkVer.ToString());
+				  throw new Exception("Cannot find path for ASP.Net version " + FrameworkVer);
 			  }
 
 			  bool aspNetMapChanged = false;

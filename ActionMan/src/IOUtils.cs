@@ -248,7 +248,7 @@ namespace ActionMan
         extractor.Extracting += (s, e) =>
           {
             if (progress != null)
-              progress((int)e.PercentDone);
+              progress(e.PercentDone);
           };
         extractor.ExtractArchive(folder);
       }

@@ -54,8 +54,7 @@ namespace ActionMan
         /// </summary>
         public int ToReversedInt32()
         {
-            int[] tmp = preprocOptions.Reverse().ToArray();
-            return ConvertToInt(tmp);
+            return ConvertToInt(preprocOptions.Reverse().ToArray());
         }
 
         public int ToInt32()

@@ -41,13 +41,11 @@ namespace ActionMan
 
             public SmtsCacheEntry ReadFrom(Stream stream)
             {
-                var result = new SmtsCacheEntry
+                return new SmtsCacheEntry
                 {
                     Path = PrimitiveSerializer.String.ReadFrom(stream),
                     DeployedDate = PrimitiveSerializer.DateTime.ReadFrom(stream)
                 };
-
-                return (result);
             }
 
             #endregion
