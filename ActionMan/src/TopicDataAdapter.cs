@@ -557,8 +557,8 @@ namespace ActionMan
         {
             // Entries are split on ';' and line breaks; each entry has the form
             // name:value1,value2.
-            var splitted = data.Split(new char[] { ';', '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
-            foreach (string part in splitted)
+            var parts = data.Split(new char[] { ';', '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+            foreach (string part in parts)
             {
                 if (!string.IsNullOrWhiteSpace(part))
                 {
