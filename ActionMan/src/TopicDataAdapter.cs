@@ -531,9 +531,9 @@ namespace ActionMan
 
 			if (oldRules != null)
 			{
-				foreach (var oldRuleX in oldRules)
+				foreach (var oldRule in oldRules)
 				{
-					_data.Rules.First(x => x.RuleId == oldRuleX.RuleId).ValueId = oldRuleX.ValueId;
+					_data.Rules.First(x => x.RuleId == oldRule.RuleId).ValueId = oldRule.ValueId;
 				}
 			}
 
@@ -557,8 +557,8 @@ namespace ActionMan
         {
             // Entries are split on ';' and line breaks; each entry has the form
             // name:value1,value2.
-            var splitted = data.Split(new char[] { ';', '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
-            foreach (string part in splitted)
+            var parts = data.Split(new char[] { ';', '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+            foreach (string part in parts)
             {
                 if (!string.IsNullOrWhiteSpace(part))
                 {
