@@ -12,7 +12,7 @@ namespace ActionMan.Gui
 		private System.ComponentModel.IContainer components;
 
 		#region Components
-		private System.Windows.Forms.Panel pnlLicense;
+		private System.Windows.Forms.Panel pnlLocation;
 		private System.Windows.Forms.Button buttonFolder;
 		private TextBox textBoxFolder;
 		private Label labelFolder;
@@ -120,7 +120,7 @@ namespace ActionMan.Gui
 		#region Component Designer generated code
 		private void InitializeComponent()
 		{
-			pnlLicense = new System.Windows.Forms.Panel();
+			pnlLocation = new System.Windows.Forms.Panel();
 			tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
 			buttonFolder = new System.Windows.Forms.Button();
 			textBoxFolder = new System.Windows.Forms.TextBox();
@@ -128,19 +128,19 @@ namespace ActionMan.Gui
 			labelData = new System.Windows.Forms.Label();
 			textBoxData = new System.Windows.Forms.TextBox();
 			buttonData = new System.Windows.Forms.Button();
-			pnlLicense.SuspendLayout();
+			pnlLocation.SuspendLayout();
 			tableLayoutPanel1.SuspendLayout();
 			SuspendLayout();
 			// 
-			// pnlLicense
+			// pnlLocation
 			// 
-			pnlLicense.Controls.Add(tableLayoutPanel1);
-			pnlLicense.Dock = DockStyle.Fill;
-			pnlLicense.Location = new Point(0, 0);
-			pnlLicense.Margin = new Padding(3, 2, 3, 3);
-			pnlLicense.Name = "pnlLicense";
-			pnlLicense.Size = new Size(596, 400);
-			pnlLicense.TabIndex = 2;
+			pnlLocation.Controls.Add(tableLayoutPanel1);
+			pnlLocation.Dock = DockStyle.Fill;
+			pnlLocation.Location = new Point(0, 0);
+			pnlLocation.Margin = new Padding(3, 2, 3, 3);
+			pnlLocation.Name = "pnlLocation";
+			pnlLocation.Size = new Size(596, 400);
+			pnlLocation.TabIndex = 2;
 			// 
 			// tableLayoutPanel1
 			// 
@@ -232,11 +232,11 @@ namespace ActionMan.Gui
 			// 
 			AutoScaleDimensions = new SizeF(6F, 13F);
 			AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-			Controls.Add(pnlLicense);
+			Controls.Add(pnlLocation);
 			Name = "Location";
 			Size = new Size(596, 400);
-			pnlLicense.ResumeLayout(false);
-			pnlLicense.PerformLayout();
+			pnlLocation.ResumeLayout(false);
+			pnlLocation.PerformLayout();
 			tableLayoutPanel1.ResumeLayout(false);
 			tableLayoutPanel1.PerformLayout();
 			ResumeLayout(false);
