@@ -14,18 +14,18 @@ namespace ActionMan.Gui
 		private ComboBox productsComboBox;
 
 		List<String> installedVersions = new List<String>();
-		List<String> installedProductVersions = new List<String>();
+		List<String> installedProductFamilies = new List<String>();
 
 		public SelectProductControl()
 		{
 			InitializeComponent();
 		}
 
-		public SelectProductControl(string productFamilies, string productVersion)
+		public SelectProductControl(string productFamilies, string productVersions)
 		{
 			InitializeComponent();
 			this.Localize();
-			FillProducts(productFamilies, productVersion);
+			FillProducts(productFamilies, productVersions);
 		}
 
 		public void Localize()
@@ -38,9 +38,9 @@ namespace ActionMan.Gui
 		/// versions outermost, so "A,B" and "1,2" yield up to four entries. The combo items and
 		/// both lists stay index-aligned.
 		/// </summary>
-		public void FillProducts(string targetProductFamily, string targetProductVersions)
+		public void FillProducts(string targetProductFamilies, string targetProductVersions)
 		{
-			string[] productFamilies = targetProductFamily.Split(',');
+			string[] productFamilies = targetProductFamilies.Split(',');
 
 			foreach (var version in targetProductVersions.Split(','))
 			{
@@ -54,14 +54,14 @@ namespace ActionMan.Gui
 					}, out productName))
 					{
 						productsComboBox.Items.Add(productName);
-						installedProductVersions.Add(productFamily);
+						installedProductFamilies.Add(productFamily);
 						installedVersions.Add(version);	
 					}
 				}
 			}
 
 			// Construction fails when no family and version pair is installed.
-			if (installedProductVersions.Count == 0)
+			if (installedProductFamilies.Count == 0)
 			{
 				productsComboBox.Enabled = false;
 				throw new Exception("Product not installed");
@@ -105,7 +105,7 @@ namespace ActionMan.Gui
 
 		private void productsComboBox_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			ProgramLib.SetVariable("ProductFamily", installedProductVersions[productsComboBox.SelectedIndex]);
+			ProgramLib.SetVariable("ProductFamily", installedProductFamilies[productsComboBox.SelectedIndex]);
 			ProgramLib.SetVariable("ProductVersion", installedVersions[productsComboBox.SelectedIndex]);
 
 			SetupActions.AutosetRootFolder(null);
