@@ -128,8 +128,8 @@ namespace ActionMan
                     // The spaceneeded value of the Location line is checked against the free
                     // space. The chosen root folder must also be a path of ASCII characters only.
                     case "Location":
-                        var path = Parameters.Get(action.Parameters, "spaceneeded");
-                        SetupActions.CheckDiskSpace(new Dictionary<string, string> { { "spaceneeded", path } });
+                        var spaceNeeded = Parameters.Get(action.Parameters, "spaceneeded");
+                        SetupActions.CheckDiskSpace(new Dictionary<string, string> { { "spaceneeded", spaceNeeded } });
                         if (!System.Support.IsValidAsciiPath(ProgramLib.RootFolder))
                             throw new Exception("nonAsciiSymbolsPath");
                         break;
@@ -350,12 +350,12 @@ namespace ActionMan
             _windowTitle = Parameters.Get(prms, "name");
             string fontSize = Parameters.GetOptional(prms, "font_size", null);
             bool saveUserLingData = true;
-            bool savedUserLingData;
+            bool parsedSaveUserLingData;
             // saveuserlingdata defaults to true; a value that does not parse as a boolean also
             // leaves it true.
-            if (bool.TryParse(Parameters.GetOptional(prms, "saveuserlingdata", null), out savedUserLingData))
+            if (bool.TryParse(Parameters.GetOptional(prms, "saveuserlingdata", null), out parsedSaveUserLingData))
             {
-                saveUserLingData = savedUserLingData;
+                saveUserLingData = parsedSaveUserLingData;
             }
             var goodbyeControl = new Gui.Goodbye(saveUserLingData);
             ReplaceControl(goodbyeControl);
