@@ -134,8 +134,7 @@ namespace ActionMan
                             throw new Exception("nonAsciiSymbolsPath");
                         break;
                     case "SelectLanguagePair":
-                        string selectedPair = ((panelMiddle.Controls["SOLDEVIO"] as Gui.SelectLanguagePair).SelectedLangPair());
-                        ProgramLib.SetVariable("SelectedPair", selectedPair);
+                        ProgramLib.SetVariable("SelectedPair", (panelMiddle.Controls["SOLDEVIO"] as Gui.SelectLanguagePair).SelectedLangPair());
                         break;
                     // Next does nothing while any listed program is still running.
                     case "CloseApplications":
@@ -168,9 +167,8 @@ namespace ActionMan
 
             } while (!ScriptParser.TryParseAction(ScriptParser.ReplaceVariables(_actions[_step]), out action));
 
-            Type t = this.GetType();
             MethodInfo method = null;
-            foreach (MethodInfo methodInfo in t.GetMethods())
+            foreach (MethodInfo methodInfo in this.GetType().GetMethods())
                 if (methodInfo.Name.ToLowerInvariant() == action.Name.ToLowerInvariant())
                 {
                     method = methodInfo;
@@ -478,8 +476,7 @@ namespace ActionMan
         public void PreventClosing(Dictionary<string, string> prms)
         {
             bool prevent;
-            string s = Parameters.GetSingle(prms);
-            if (!bool.TryParse(s, out prevent))
+            if (!bool.TryParse(Parameters.GetSingle(prms), out prevent))
                 return;
             PreventClosing(prevent);
             NextStep();
@@ -570,8 +567,7 @@ namespace ActionMan
         {
             if (_error != null)
             {
-                var prms = new Dictionary<string, string>();
-                Done(prms);
+                Done(new Dictionary<string, string>());
                 return false;
             }
             else
@@ -612,8 +608,7 @@ namespace ActionMan
         {
             using (Graphics g = CreateGraphics())
             {
-                double height = Math.Round(g.MeasureString(labelCaption.Text, labelCaption.Font, labelCaption.Width).Height, 0);
-                labelCaption.Height = (int)height;
+                labelCaption.Height = (int)Math.Round(g.MeasureString(labelCaption.Text, labelCaption.Font, labelCaption.Width).Height, 0);
             }
         }
     }
