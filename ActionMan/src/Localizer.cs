@@ -14,17 +14,17 @@ namespace ActionMan
         public static string Language = null;
         static ResourceManager resManager = null;
         static ResourceManager resManagerDefault = null;
-        static readonly string resPattern = "ActionMan.Resources.lang_";
+        static readonly string resPrefix = "ActionMan.Resources.lang_";
         static Localizer()
         {
             Assembly assembly = Assembly.GetExecutingAssembly();
-            string defRes = resPattern + DefaultLanguage;
+            string defRes = resPrefix + DefaultLanguage;
             // Each manifest name starting with the prefix yields the next two characters as its
             // code, so "ActionMan.Resources.lang_ru.resources" gives "ru"; a name with fewer than
             // two characters after the prefix throws here.
             Languages = assembly.GetManifestResourceNames().
-                Where(x => x.StartsWith(resPattern)).
-                Select(x => x.Substring(resPattern.Length, 2)).
+                Where(x => x.StartsWith(resPrefix)).
+                Select(x => x.Substring(resPrefix.Length, 2)).
                 ToArray()
             ;
             
@@ -36,7 +36,7 @@ namespace ActionMan
         public static void Init(string language)
         {
             Language = language;
-            string specifiedResource = resPattern + language;
+            string specifiedResource = resPrefix + language;
             Assembly assembly = Assembly.GetExecutingAssembly();
             // The manager is only replaced when the exact compiled resource exists; otherwise the
             // previous one stays, while Language still takes the requested value.
