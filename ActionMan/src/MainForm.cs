@@ -128,14 +128,13 @@ namespace ActionMan
                     // The spaceneeded value of the Location line is checked against the free
                     // space. The chosen root folder must also be a path of ASCII characters only.
                     case "Location":
-                        var path = Parameters.Get(action.Parameters, "spaceneeded");
-                        SetupActions.CheckDiskSpace(new Dictionary<string, string> { { "spaceneeded", path } });
+                        var spaceNeeded = Parameters.Get(action.Parameters, "spaceneeded");
+                        SetupActions.CheckDiskSpace(new Dictionary<string, string> { { "spaceneeded", spaceNeeded } });
                         if (!System.Support.IsValidAsciiPath(ProgramLib.RootFolder))
                             throw new Exception("nonAsciiSymbolsPath");
                         break;
                     case "SelectLanguagePair":
-                        string selectedPair = ((panelMiddle.Controls["SOLDEVIO"] as Gui.SelectLanguagePair).SelectedLangPair());
-                        ProgramLib.SetVariable("SelectedPair", selectedPair);
+                        ProgramLib.SetVariable("SelectedPair", (panelMiddle.Controls["SOLDEVIO"] as Gui.SelectLanguagePair).SelectedLangPair());
                         break;
                     // Next does nothing while any listed program is still running.
                     case "CloseApplications":
@@ -168,9 +167,8 @@ namespace ActionMan
 
             } while (!ScriptParser.TryParseAction(ScriptParser.ReplaceVariables(_actions[_step]), out action));
 
-            Type t = this.GetType();
             MethodInfo method = null;
-            foreach (MethodInfo methodInfo in t.GetMethods())
+            foreach (MethodInfo methodInfo in this.GetType().GetMethods())
                 if (methodInfo.Name.ToLowerInvariant() == action.Name.ToLowerInvariant())
                 {
                     method = methodInfo;
@@ -350,12 +348,12 @@ namespace ActionMan
             _windowTitle = Parameters.Get(prms, "name");
             string fontSize = Parameters.GetOptional(prms, "font_size", null);
             bool saveUserLingData = true;
-            bool savedUserLingData;
+            bool parsedSaveUserLingData;
             // saveuserlingdata defaults to true; a value that does not parse as a boolean also
             // leaves it true.
-            if (bool.TryParse(Parameters.GetOptional(prms, "saveuserlingdata", null), out savedUserLingData))
+            if (bool.TryParse(Parameters.GetOptional(prms, "saveuserlingdata", null), out parsedSaveUserLingData))
             {
-                saveUserLingData = savedUserLingData;
+                saveUserLingData = parsedSaveUserLingData;
             }
             var goodbyeControl = new Gui.Goodbye(saveUserLingData);
             ReplaceControl(goodbyeControl);
@@ -478,8 +476,7 @@ namespace ActionMan
         public void PreventClosing(Dictionary<string, string> prms)
         {
             bool prevent;
-            string s = Parameters.GetSingle(prms);
-            if (!bool.TryParse(s, out prevent))
+            if (!bool.TryParse(Parameters.GetSingle(prms), out prevent))
                 return;
             PreventClosing(prevent);
             NextStep();
@@ -570,8 +567,7 @@ namespace ActionMan
         {
             if (_error != null)
             {
-                var prms = new Dictionary<string, string>();
-                Done(prms);
+                Done(new Dictionary<string, string>());
                 return false;
             }
             else
@@ -612,8 +608,7 @@ namespace ActionMan
         {
             using (Graphics g = CreateGraphics())
             {
-                double height = Math.Round(g.MeasureString(labelCaption.Text, labelCaption.Font, labelCaption.Width).Height, 0);
-                labelCaption.Height = (int)height;
+                labelCaption.Height = (int)Math.Round(g.MeasureString(labelCaption.Text, labelCaption.Font, labelCaption.Width).Height, 0);
             }
         }
     }
