@@ -138,7 +138,7 @@ namespace Soldevio.Remote
 				var properties = new Properties();
 				properties.SetValue("IFConverterFormat", 28);
 
-				var myData = new MyData2().MakeMyDataForTopic(SoldevioTranslator.DataManager, par.DirId, par.Topic);
+				var myData = new ConfigMyDataImpl().MakeMyDataForTopic(SoldevioTranslator.DataManager, par.DirId, par.Topic);
 
 				SoldevioTranslator.TranslateFormat(source, others, properties, par.DirId, par.Topic, myData);
 

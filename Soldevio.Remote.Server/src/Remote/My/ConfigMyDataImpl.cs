@@ -8,7 +8,7 @@ namespace Soldevio.Remote.My
 	/// <summary>
 	/// Supplies the application provider from the ApplicationServices connection string.
 	/// </summary>
-	internal class MyData2 : MyDataImpl
+	internal class ConfigMyDataImpl : MyDataImpl
 	{
 		internal static string AppConnectionStrings
 		{
