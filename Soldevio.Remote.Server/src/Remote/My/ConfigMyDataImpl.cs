@@ -10,7 +10,7 @@ namespace Soldevio.Remote.My
 	/// </summary>
 	internal class ConfigMyDataImpl : MyDataImpl
 	{
-		internal static string AppConnectionStrings
+		internal static string AppConnectionString
 		{
 			get
 			{
@@ -21,7 +21,7 @@ namespace Soldevio.Remote.My
 
 		protected override ApplicationProvider GetApplicationProvider()
 		{
-			return new ApplicationProvider(AppConnectionStrings);
+			return new ApplicationProvider(AppConnectionString);
 		}
 	}
 }
