@@ -123,7 +123,7 @@ namespace Soldevio.Remote
 			// Two temp files are created before the try so the finally block can always delete
 			// both.
 			var source = Path.GetTempFileName();
-			var others = Path.GetTempFileName();
+			var output = Path.GetTempFileName();
 
 			try
 			{
@@ -140,9 +140,9 @@ namespace Soldevio.Remote
 
 				var myData = new ConfigMyDataImpl().MakeMyDataForTopic(SoldevioTranslator.DataManager, par.DirId, par.Topic);
 
-				SoldevioTranslator.TranslateFormat(source, others, properties, par.DirId, par.Topic, myData);
+				SoldevioTranslator.TranslateFormat(source, output, properties, par.DirId, par.Topic, myData);
 
-				using (var sr = new StreamReader(others))
+				using (var sr = new StreamReader(output))
 				{
 					result = sr.ReadToEnd();
 				}
@@ -156,7 +156,7 @@ namespace Soldevio.Remote
 			finally
 			{
 				File.Delete(source);
-				File.Delete(others);
+				File.Delete(output);
 			}
 
 			return result;
