@@ -24,7 +24,7 @@ namespace ObleRix
         /// </summary>
         /// <param name="text">Текст</param>
         /// <returns>Перевод текста</returns>
-        string TranslateText(string text, int dirId, string tempate);
+        string TranslateText(string text, int dirId, string template);
 
         /// <summary>
         /// Имя направления перевода по индексу
