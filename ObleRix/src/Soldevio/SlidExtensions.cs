@@ -307,9 +307,9 @@ namespace Soldevio
             if (str[pos1] != '[') return str[pos1++].ToString(); // если буква, то один символ возвращаем, третий результат [(dl)] - [dlt]
             // If there is no closing ']' the index is -1, and Substring then throws.
             int pos2 = str.IndexOf(']', pos1++);
-            String dirPre = str.Substring(pos1, pos2 - pos1);
+            String pref = str.Substring(pos1, pos2 - pos1);
             pos1 = pos2 + 1;
-            return dirPre;
+            return pref;
         }
 
         // функция, создающая id из префикса
