@@ -383,21 +383,21 @@ namespace Soldevio
         /// </summary>
         public static int GetFirstCrossDirId(int dirId, int[] exists)
         {
-            int s1 = MakeDirId(dirId.GetSource(), Slid.English);  // во что можно перевести исходное через инглиш
-            int c1 = MakeDirId(Slid.English, dirId.GetTarget()); // что получится во время перевода
+            int crossdirId = MakeDirId(dirId.GetSource(), Slid.English);  // во что можно перевести исходное через инглиш
+            int crossdirId2 = MakeDirId(Slid.English, dirId.GetTarget()); // что получится во время перевода
 
             // If the English route lacks either leg, the Russian route is tried; if that also
             // fails, the error names the direction in RFC form.
-            if (!exists.Contains(s1) || !exists.Contains(c1))
+            if (!exists.Contains(crossdirId) || !exists.Contains(crossdirId2))
             {
-                s1 = MakeDirId(dirId.GetSource(), Slid.Russian);  // во что можно перевести исходное через русский
-                c1 = MakeDirId(Slid.Russian, dirId.GetTarget()); // что получится во время перевода
-                if (!exists.Contains(s1) || !exists.Contains(c1))
+                crossdirId = MakeDirId(dirId.GetSource(), Slid.Russian);  // во что можно перевести исходное через русский
+                crossdirId2 = MakeDirId(Slid.Russian, dirId.GetTarget()); // что получится во время перевода
+                if (!exists.Contains(crossdirId) || !exists.Contains(crossdirId2))
                 {
                     throw new ArgumentOutOfRangeException(DirIdToRFCPrefix(dirId));
                 }
             }
-            return s1;
+            return crossdirId;
         }
 
         /// <summary>
@@ -406,19 +406,19 @@ namespace Soldevio
         /// </summary>
         public static int GetSecondCrossDirId(int dirId, int[] exists)
         {
-            int s2 = MakeDirId(dirId.GetSource(), Slid.English);  // во что можно перевести исходное через инглиш
-            int c2 = MakeDirId(Slid.English, dirId.GetTarget()); // что получится во время перевода
+            int crossdirId = MakeDirId(dirId.GetSource(), Slid.English);  // во что можно перевести исходное через инглиш
+            int crossdirId2 = MakeDirId(Slid.English, dirId.GetTarget()); // что получится во время перевода
 
-            if (!exists.Contains(s2) || !exists.Contains(c2))
+            if (!exists.Contains(crossdirId) || !exists.Contains(crossdirId2))
             {
-                s2 = MakeDirId(dirId.GetSource(), Slid.Russian);  // во что можно перевести исходное через русский
-                c2 = MakeDirId(Slid.Russian, dirId.GetTarget()); // что получится во время перевода
-                if (!exists.Contains(s2) || !exists.Contains(c2))
+                crossdirId = MakeDirId(dirId.GetSource(), Slid.Russian);  // во что можно перевести исходное через русский
+                crossdirId2 = MakeDirId(Slid.Russian, dirId.GetTarget()); // что получится во время перевода
+                if (!exists.Contains(crossdirId) || !exists.Contains(crossdirId2))
                 {
                     throw new ArgumentOutOfRangeException(DirIdToRFCPrefix(dirId));
                 }
             }
-            return c2;
+            return crossdirId2;
         }
 
         /// <summary>
