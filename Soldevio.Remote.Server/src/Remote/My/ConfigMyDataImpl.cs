@@ -8,9 +8,9 @@ namespace Soldevio.Remote.My
 	/// <summary>
 	/// Supplies the application provider from the ApplicationServices connection string.
 	/// </summary>
-	internal class MyData2 : MyDataImpl
+	internal class ConfigMyDataImpl : MyDataImpl
 	{
-		internal static string AppConnectionStrings
+		internal static string AppConnectionString
 		{
 			get
 			{
@@ -21,7 +21,7 @@ namespace Soldevio.Remote.My
 
 		protected override ApplicationProvider GetApplicationProvider()
 		{
-			return new ApplicationProvider(AppConnectionStrings);
+			return new ApplicationProvider(AppConnectionString);
 		}
 	}
 }
